@@ -1,0 +1,12 @@
+namespace ClubManager.ViewModels
+{
+    /// <summary>
+    /// A null Value is the option that does not filter by printed status.
+    /// </summary>
+    public class ImpresoFilterItem
+    {
+        public string Texto { get; set; } = "";
+        public bool? Value { get; set; }
+        public override string ToString() => Texto;
+    }
+}
