@@ -8,9 +8,26 @@ using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
 
 namespace ClubManager.Migrations
 {
-    [DbContext(typeof(ClubDbContext))]
-    [Migration("20260324203418_AddPresupuesto")]
     public partial class AddPresupuesto : Migration
     {
+        /// <summary>
+        /// The part of the model that this step's data operations write: the accounting categories
+        /// whose dates it sets. AddPresupuesto.cs holds the attributes.
+        /// </summary>
+        protected override void BuildTargetModel(ModelBuilder modelBuilder)
+        {
+            modelBuilder.Entity("ClubManager.Models.CategoriaContable", b =>
+                {
+                    b.Property<int>("Id")
+                        .HasColumnType("integer");
+
+                    b.Property<DateTime>("FechaCreacion")
+                        .HasColumnType("timestamp with time zone");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("CategoriasContable");
+                });
+        }
     }
 }

@@ -15,6 +15,40 @@ namespace ClubManager.Migrations
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
         {
+            // The role permission tables that the inserts below write; no entity maps them.
+            migrationBuilder.CreateTable(
+                name: "permisos",
+                columns: table => new
+                {
+                    Nombre = table.Column<string>(type: "character varying(100)", maxLength: 100, nullable: false),
+                    Descripcion = table.Column<string>(type: "character varying(500)", maxLength: 500, nullable: true),
+                    Categoria = table.Column<string>(type: "character varying(100)", maxLength: 100, nullable: true)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_permisos", x => x.Nombre);
+                });
+
+            migrationBuilder.CreateTable(
+                name: "rol_permisos",
+                columns: table => new
+                {
+                    RolNombre = table.Column<string>(type: "character varying(100)", maxLength: 100, nullable: false),
+                    PermisoNombre = table.Column<string>(type: "character varying(100)", maxLength: 100, nullable: false),
+                    Permitido = table.Column<bool>(type: "boolean", nullable: false),
+                    FechaAsignacion = table.Column<DateTimeOffset>(type: "timestamp with time zone", nullable: false)
+                },
+                constraints: table =>
+                {
+                    table.PrimaryKey("PK_rol_permisos", x => new { x.RolNombre, x.PermisoNombre });
+                    table.ForeignKey(
+                        name: "FK_rol_permisos_permisos_PermisoNombre",
+                        column: x => x.PermisoNombre,
+                        principalTable: "permisos",
+                        principalColumn: "Nombre",
+                        onDelete: ReferentialAction.Cascade);
+                });
+
             // One timestamp is taken before the loop so every grant written by this run carries
             // the same assignment date.
             var now = DateTimeOffset.UtcNow;
@@ -50,6 +84,12 @@ namespace ClubManager.Migrations
             // their permission.
             migrationBuilder.Sql(@"DELETE FROM rol_permisos WHERE ""PermisoNombre"" IN ('bonos.aplicar', 'bonos.generar');");
             migrationBuilder.Sql(@"DELETE FROM permisos WHERE ""Nombre"" IN ('bonos.aplicar', 'bonos.generar');");
+
+            migrationBuilder.DropTable(
+                name: "rol_permisos");
+
+            migrationBuilder.DropTable(
+                name: "permisos");
         }
     }
 }

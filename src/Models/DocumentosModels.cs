@@ -24,6 +24,7 @@ namespace ClubManager.Models
     /// Plantillas para Entradas (14cm × 7cm)
     /// Tamaño físico: 529.13 px × 264.57 px (96 dpi)
     /// </summary>
+    [Table("PlantillasEntrada")]
     public class PlantillaEntradaBD : PlantillaBase
     {
         [Key]

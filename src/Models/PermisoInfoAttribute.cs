@@ -11,7 +11,7 @@ public sealed class PermisoInfoAttribute : Attribute
     /// Columna, Seccion and Nombre are stored exactly as given; Orden defaults to 0 and Visible to
     /// true.
     /// </summary>
-    public PermisoInfoAttribute(string columna, string seccion, string nombre, int orden = 0, bool visible = true)
+    public PermisoInfoAttribute(string columna, string seccion, string nombre, int orden = 0, bool visible = true, bool soloParaAdmin = false)
     {
         Columna = columna;
         Seccion = seccion;

@@ -7,6 +7,7 @@ namespace ClubManager.Models;
 /// One budget line with planned and real amounts, computed deviation, execution percentage and
 /// priority/status colours for the UI.
 /// </summary>
+[Table("PresupuestosLinea")]
 public class PresupuestoLinea
 {
     public int Id { get; set; }
@@ -160,4 +161,33 @@ public class PresupuestoMensual
 
     [NotMapped]
     public decimal Desviacion => ImporteReal - ImportePresupuestado;
+}
+
+/// <summary>
+/// The budget of one season for one scenario, made of PresupuestoLinea rows. Only a draft can
+/// be edited.
+/// </summary>
+public class Presupuesto
+{
+    public int Id { get; set; }
+
+    public int TemporadaId { get; set; }
+    public virtual Temporada? Temporada { get; set; }
+
+    [Required]
+    [MaxLength(200)]
+    public string Nombre { get; set; } = "";
+
+    public EscenarioPresupuesto Escenario { get; set; } = EscenarioPresupuesto.Realista;
+    public EstadoPresupuesto Estado { get; set; } = EstadoPresupuesto.Borrador;
+
+    public DateTime? FechaAprobacion { get; set; }
+    public DateTime? FechaCierre { get; set; }
+
+    public DateTime FechaCreacion { get; set; } = DateTime.UtcNow;
+
+    public virtual ICollection<PresupuestoLinea> Lineas { get; set; } = new List<PresupuestoLinea>();
+
+    [NotMapped]
+    public bool EsEditable => Estado == EstadoPresupuesto.Borrador;
 }

@@ -80,7 +80,7 @@ namespace ClubManager.ViewModels
         public ObservableCollection<EncuestaOpcion> Opciones { get; }
 
         // Propiedades de UI calculadas
-        public bool MuestraOpciones => TipoPregunta == TipoPregunta.OpcionSimple || TipoPregunta == TipoPregunta.OpcionMultiple || TipoPregunta == TipoPregunta.Desplegable;
+        public bool MuestraOpciones => TipoPregunta == TipoPregunta.OpcionUnica || TipoPregunta == TipoPregunta.OpcionMultiple || TipoPregunta == TipoPregunta.Desplegable;
         public bool MuestraEscala => TipoPregunta == TipoPregunta.Escala || TipoPregunta == TipoPregunta.Valoracion || TipoPregunta == TipoPregunta.Numero;
         public bool MuestraTextoConfig => TipoPregunta == TipoPregunta.TextoCorto || TipoPregunta == TipoPregunta.TextoLargo;
 

@@ -22,10 +22,8 @@ namespace ClubManager.Data.Configurations
             entity.HasIndex(e => e.NumeroSocio);
             entity.HasIndex(e => e.Estado);
 
-            // WithMany() without an argument means TipoAbono exposes no collection back to these
-            // rows.
             entity.HasOne(e => e.TipoAbono)
-                .WithMany()
+                .WithMany(t => t.AbonadosGenerales)
                 .HasForeignKey(e => e.TipoAbonoId)
                 .OnDelete(DeleteBehavior.SetNull);
 

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ClubManager
+{
+    public partial class App : Application
+    {
+    }
+}
