@@ -46,13 +46,13 @@ public static class PlanLimitsService
         "contacto@soporte.example";
 
     // ── Sincronizar con el API ───────────────────────────────────────────────
-    private static readonly JsonSerializerOptions JsonOpts =
+    internal static readonly JsonSerializerOptions JsonOpts =
         new() { PropertyNameCaseInsensitive = true };
 
     /// <summary>
     /// Shape of the validate response; names match case-insensitively through JsonOpts.
     /// </summary>
-    private sealed class ValidateResponse
+    internal sealed class ValidateResponse
     {
         public bool Valid { get; set; }
         public string? Slug { get; set; }

@@ -60,6 +60,7 @@ namespace ClubManager.ViewModels
             OnPropertyChanged(propertyName);
         }
 
+        public bool Impreso => Abonado.Impreso;
         public string PagoTexto => Abonado.PagoTexto;
         public string ColorPago => Abonado.ColorPago;
     }

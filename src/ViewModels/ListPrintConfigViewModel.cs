@@ -473,7 +473,7 @@ namespace ClubManager.ViewModels
                     // Strips the known icon prefixes (icon plus one space) from the list title, so
                     // only the text is printed. A prefix not listed here is printed as is.
                     string cleanTitle = Titulo.Replace("👤 ", "").Replace("👥 ", "").Replace("🏆 ", "").Replace("⚽ ", "")
-                        .Replace("🎟️ ", "").Replace("📢 ", "").Replace("🤝 ", "").Replace("🏟️ ", "").Replace("🧾 ", "");
+                        .Replace("🎟️ ", "").Replace("📢 ", "").Replace("🤝 ", "").Replace("🏟️ ", "").Replace("🧾 ", "").Replace("🎫 ", "").Replace("🎓 ", "");
                     var titleStack = new StackPanel { HorizontalAlignment = HorizontalAlignment.Center };
                     titleStack.Children.Add(new TextBlock
                     {
@@ -793,7 +793,7 @@ namespace ClubManager.ViewModels
             }
 
             string cleanTitle = Titulo.Replace("👤 ", "").Replace("👥 ", "").Replace("🏆 ", "").Replace("⚽ ", "")
-                .Replace("🎟️ ", "").Replace("📢 ", "").Replace("🤝 ", "").Replace("🏟️ ", "").Replace("🧾 ", "");
+                .Replace("🎟️ ", "").Replace("📢 ", "").Replace("🤝 ", "").Replace("🏟️ ", "").Replace("🧾 ", "").Replace("🎫 ", "").Replace("🎓 ", "");
             var titleStack = new StackPanel { HorizontalAlignment = HorizontalAlignment.Center };
             titleStack.Children.Add(new TextBlock
             {
@@ -1036,7 +1036,7 @@ namespace ClubManager.ViewModels
                     "Nombre"           => o => ((PeñaExtendida)o).Nombre,
                     "TotalAbonados"    => o => ((PeñaExtendida)o).TotalAbonados,
                     "AbonadosActivos"  => o => ((PeñaExtendida)o).AbonadosActivos,
-                    "AbonadosPagados"  => o => ((PeñaExtendida)o).AbonaodsPagados,
+                    "AbonadosPagados"  => o => ((PeñaExtendida)o).AbonadosPagados,
                     "PorcentajePagados"=> o => $"{((PeñaExtendida)o).PorcentajePagados:F1}%",
                     "Estado"           => o => ((PeñaExtendida)o).EstadisticaTexto,
                     _                  => o => "-"

@@ -19,7 +19,7 @@ namespace ClubManager.ViewModels
     public class RegistroAccesoViewModel : BaseViewModel
     {
         private readonly List<RegistroAcceso> _registrosOriginales;
-        private readonly IListPrintService _printService;
+        private readonly IListPrintServiceV2 _printService;
         private readonly Action _cerrarVentana;
         private string _filtroBusqueda = "";
         private bool _soloUltimos;
@@ -405,12 +405,13 @@ namespace ClubManager.ViewModels
             return filtros.Count > 0 ? string.Join("; ", filtros) : "Sin filtros";
         }
 
-        private static IListPrintService CrearPrintService()
+        private static IListPrintServiceV2 CrearPrintService()
         {
             // If building the configuration service throws, printing falls back to the
-            // parameterless service instead of failing the constructor.
-            try { return new ListPrintService(new ConfiguracionService()); }
-            catch { return new ListPrintService(); }
+            // service without one (ListPrintServiceV2 reads it null-safe) instead of failing the
+            // constructor.
+            try { return new ListPrintServiceV2(new ConfiguracionService(), new ListPrintConfigService()); }
+            catch { return new ListPrintServiceV2(null!, new ListPrintConfigService()); }
         }
 
         #endregion

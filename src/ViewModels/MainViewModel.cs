@@ -1,0 +1,90 @@
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Input;
+using ClubManager.Commands;
+using ClubManager.Models;
+using ClubManager.Views;
+
+namespace ClubManager.ViewModels
+{
+    /// <summary>
+    /// One entry of the main window's navigation: the section's name and how it is created for the
+    /// active season.
+    /// </summary>
+    public class SeccionMenu
+    {
+        public string Nombre { get; init; } = "";
+        public Func<object> Crear { get; init; } = () => new object();
+    }
+
+    /// <summary>
+    /// The main window: the sections the signed-in user may open for the active season, and the
+    /// one shown in CurrentView.
+    /// </summary>
+    public class MainViewModel : BaseViewModel
+    {
+        private SeccionMenu? _seccionSeleccionada;
+        private object? _currentView;
+
+        public MainViewModel(Temporada temporada)
+        {
+            Temporada = temporada;
+            LogoutCommand = new RelayCommand(CerrarSesion);
+            CargarSecciones();
+        }
+
+        public Temporada Temporada { get; }
+
+        public string UsuarioNombre => UserSession.Instance.CurrentUser?.NombreCompleto ?? "";
+
+        public ObservableCollection<SeccionMenu> Secciones { get; } = new();
+
+        public SeccionMenu? SeccionSeleccionada
+        {
+            get => _seccionSeleccionada;
+            set
+            {
+                if (SetProperty(ref _seccionSeleccionada, value))
+                    CurrentView = value?.Crear();
+            }
+        }
+
+        /// <summary>The section shown: a ViewModel (shown through its DataTemplate) or a view.</summary>
+        public object? CurrentView
+        {
+            get => _currentView;
+            private set
+            {
+                var anterior = _currentView;
+                if (SetProperty(ref _currentView, value))
+                    ((anterior as FrameworkElement)?.DataContext as IDisposable ?? anterior as IDisposable)?.Dispose();
+            }
+        }
+
+        public ICommand LogoutCommand { get; }
+
+        /// <summary>Raised after logout, so the start shows the login again.</summary>
+        public event Action? SesionCerrada;
+
+        private void CargarSecciones()
+        {
+            var permisos = UserSession.Instance.CurrentPermissions;
+            void Agregar(string nombre, bool permitido, Func<object> crear)
+            {
+                if (permitido) Secciones.Add(new SeccionMenu { Nombre = nombre, Crear = crear });
+            }
+
+            Agregar("Bienvenida", true, () => new WelcomeViewModel { TemporadaActual = Temporada.Nombre });
+            Agregar("Configuración", permisos?.CanAccessConfiguracion == true, () => new ConfiguracionView(Temporada));
+
+            SeccionSeleccionada = Secciones.FirstOrDefault();
+        }
+
+        private void CerrarSesion()
+        {
+            CurrentView = null;
+            UserSession.Instance.Logout();
+            SesionCerrada?.Invoke();
+        }
+    }
+}
