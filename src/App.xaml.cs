@@ -21,6 +21,9 @@ namespace ClubManager
         private StartupWindow? _startupWindow;
         private StartupProgressViewModel? _progreso;
         private bool _iniciando;
+        private readonly UpdateService _actualizaciones = new();
+        private ToastNotificationService? _toasts;
+        private UsuarioConexion? _conexion;
 
         protected override async void OnStartup(StartupEventArgs e)
         {
@@ -151,10 +154,10 @@ namespace ClubManager
             var login = new LoginWindow();
             bool correcto = false;
             login.DataContext = new LoginViewModel(
-                onSuccess: () =>
+                onSuccess: async () =>
                 {
                     correcto = true;
-                    AbrirVentanaPrincipal();
+                    await AbrirVentanaPrincipalAsync();
                     login.Close();
                 },
                 onCancel: Shutdown);
@@ -164,7 +167,7 @@ namespace ClubManager
             login.Show();
         }
 
-        private void AbrirVentanaPrincipal()
+        private async Task AbrirVentanaPrincipalAsync()
         {
             Temporada? temporada;
             using (var ctx = new ClubDbContext())
@@ -177,23 +180,102 @@ namespace ClubManager
                 return;
             }
 
+            AbrirConexion();
+            // The sections subscribe to App.SignalR when they are created, so it connects first.
+            if (SignalR == null)
+            {
+                SignalR = new SignalRService();
+                await SignalR.ConectarAsync();
+                _toasts = new ToastNotificationService();
+                _toasts.Suscribir(SignalR);
+            }
+
             var viewModel = new MainViewModel(temporada);
             var ventana = new MainWindow(viewModel);
             bool cerrandoSesion = false;
             viewModel.SesionCerrada += () =>
             {
                 cerrandoSesion = true;
+                CerrarConexion();
                 MostrarLogin();
                 ventana.Close();
             };
             ventana.Closed += (_, _) => { if (!cerrandoSesion) Shutdown(); };
             MainWindow = ventana;
             ventana.Show();
+
+            await ComprobarActualizacionAsync();
+            await _actualizaciones.ShowWhatsNewIfUpdatedAsync(ventana);
+            foreach (var anuncio in await AnuncioService.GetAnunciosActivosAsync())
+                MessageBox.Show(ventana, anuncio.Mensaje, anuncio.Titulo, MessageBoxButton.OK,
+                    anuncio.Severidad == "info" ? MessageBoxImage.Information : MessageBoxImage.Warning);
+        }
+
+        /// <summary>
+        /// Offers the update the portal announces; a declined optional version is not offered
+        /// again.
+        /// </summary>
+        private async Task ComprobarActualizacionAsync()
+        {
+            var resultado = await _actualizaciones.CheckApiForUpdateAsync();
+            if (resultado?.HayActualizacion != true || string.IsNullOrWhiteSpace(resultado.UltimaVersion)) return;
+            if (!resultado.EsObligatoria && UpdateService.GetDeferredVersion() == resultado.UltimaVersion) return;
+
+            var respuesta = MessageBox.Show(
+                $"Hay una nueva versión ({resultado.UltimaVersion}).\n\n{resultado.Changelog}\n\n¿Actualizar ahora?",
+                resultado.Titulo ?? "Actualización disponible", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            if (respuesta != MessageBoxResult.Yes)
+            {
+                UpdateService.SetDeferredVersion(resultado.UltimaVersion);
+                return;
+            }
+            try
+            {
+                var info = await _actualizaciones.CheckForUpdateAsync();
+                if (info == null) return;
+                await _actualizaciones.DownloadUpdateAsync(info);
+                _actualizaciones.ApplyUpdateAndRestart(info);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"No se pudo actualizar: {ex.Message}", "Actualización", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>Opens this machine's row of connected machines, closed at logout and exit.</summary>
+        private void AbrirConexion()
+        {
+            try
+            {
+                using var ctx = new ClubDbContext();
+                _conexion = new UsuarioConexion { EquipoId = InstallationIdProvider.InstallationId };
+                ctx.UsuariosConectados.Add(_conexion);
+                ctx.SaveChanges();
+            }
+            catch (Exception) { _conexion = null; }
+        }
+
+        private void CerrarConexion()
+        {
+            if (_conexion == null) return;
+            try
+            {
+                using var ctx = new ClubDbContext();
+                _conexion.FechaFin = DateTime.UtcNow;
+                _conexion.Activa = false;
+                ctx.UsuariosConectados.Update(_conexion);
+                ctx.SaveChanges();
+            }
+            catch (Exception) { }
+            _conexion = null;
         }
 
         protected override void OnExit(ExitEventArgs e)
         {
+            CerrarConexion();
             UserSession.Instance.Logout();
+            _toasts?.Dispose();
+            SignalR?.DisposeAsync().AsTask().Wait(TimeSpan.FromSeconds(3));
             base.OnExit(e);
         }
     }

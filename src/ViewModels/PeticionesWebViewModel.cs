@@ -111,12 +111,12 @@ namespace ClubManager.ViewModels
             // Suscribirse a notificaciones SignalR
             if (App.SignalR != null)
             {
-                // Only NuevaSolicitudWeb notifications trigger a reload. It is marshalled to the
+                // Only NuevaSolicitud notifications trigger a reload. It is marshalled to the
                 // UI dispatcher because SignalR raises the event on another thread. The handler is
                 // never unsubscribed, so the service keeps this view model referenced.
                 App.SignalR.NotificacionRecibida += (_, args) =>
                 {
-                    if (args.Tipo == TipoNotificacion.NuevaSolicitudWeb)
+                    if (args.Tipo == NotificacionTipo.NuevaSolicitud)
                         System.Windows.Application.Current.Dispatcher.BeginInvoke(() => _ = LoadDataAsync());
                 };
             }

@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Input;
+using ClubManager.Commands;
 
 namespace ClubManager.ViewModels
 {
@@ -29,9 +31,13 @@ namespace ClubManager.ViewModels
             set => SetProperty(ref _notas, value);
         }
 
-        /// <summary>
-        /// Getter-only and never assigned here, so it stays null unless set in a constructor.
-        /// </summary>
+        /// <summary>Closes the window that shows these notes.</summary>
         public ICommand CerrarCommand { get; }
+
+        public WhatsNewViewModel()
+        {
+            CerrarCommand = new RelayCommand(() =>
+                Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w.DataContext == this)?.Close());
+        }
     }
 }
