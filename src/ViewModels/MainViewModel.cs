@@ -75,6 +75,8 @@ namespace ClubManager.ViewModels
             }
 
             Agregar("Bienvenida", true, () => new WelcomeViewModel { TemporadaActual = Temporada.Nombre });
+            Agregar("Panel", permisos?.CanAccessDashboard == true, () => new DashboardView(Temporada));
+            Agregar("Usuarios", permisos?.CanAccessUsuarios == true, () => new PermisosViewModel());
             Agregar("Configuración", permisos?.CanAccessConfiguracion == true, () => new ConfiguracionView(Temporada));
 
             SeccionSeleccionada = Secciones.FirstOrDefault();
