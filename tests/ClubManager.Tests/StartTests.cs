@@ -4,6 +4,11 @@ using ClubManager.ViewModels;
 
 namespace ClubManager.Tests
 {
+    /// <summary>HOME is changed for the whole process, so no other test runs meanwhile.</summary>
+    [CollectionDefinition("entorno", DisableParallelization = true)]
+    public class EntornoCollection { }
+
+    [Collection("entorno")]
     public class EulaServiceTests
     {
         [Fact]
