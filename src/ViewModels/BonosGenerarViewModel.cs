@@ -9,8 +9,8 @@ using Microsoft.EntityFrameworkCore;
 namespace ClubManager.ViewModels;
 
 /// <summary>
-/// Creates a batch of Activo passes for one season and pass type, each with a code unique within
-/// that season.
+/// Creates a batch of Activo passes for one season and pass type, each with a code unique across
+/// all seasons, as the unique index on Bonos.CodigoBarras requires.
 /// </summary>
 public class BonosGenerarViewModel : BaseViewModel
 {
@@ -126,7 +126,6 @@ public class BonosGenerarViewModel : BaseViewModel
             // Existing codes are compared ignoring case, so "bono-1a2b3c4d" and "BONO-1A2B3C4D"
             // count as the same code.
             var codigosExistentes = (await db.Bonos
-                .Where(b => b.TemporadaId == _temporada.Id)
                 .Select(b => b.CodigoBarras)
                 .ToListAsync())
                 .ToHashSet(StringComparer.OrdinalIgnoreCase);
@@ -135,7 +134,7 @@ public class BonosGenerarViewModel : BaseViewModel
             var prefijoBase = Prefijo.Trim().ToUpperInvariant();
 
             // Each code is prefix, dash and the first 8 hex digits of a new GUID, for example
-            // "BONO-3F9A0C12"; redraws until the code is unused in the season.
+            // "BONO-3F9A0C12"; redraws until the code is unused.
             for (int i = 0; i < Cantidad; i++)
             {
                 string codigo;

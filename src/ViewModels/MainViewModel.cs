@@ -76,6 +76,7 @@ namespace ClubManager.ViewModels
 
             Agregar("Bienvenida", true, () => new WelcomeViewModel { TemporadaActual = Temporada.Nombre });
             Agregar("Panel", permisos?.CanAccessDashboard == true, () => new DashboardView(Temporada));
+            Agregar("Bonos", permisos?.CanAccessBonos == true, () => new BonosViewModel(Temporada));
             Agregar("Usuarios", permisos?.CanAccessUsuarios == true, () => new PermisosViewModel());
             Agregar("Configuración", permisos?.CanAccessConfiguracion == true, () => new ConfiguracionView(Temporada));
 

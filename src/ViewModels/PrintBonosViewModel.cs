@@ -40,6 +40,7 @@ public class PrintBonosViewModel : BaseViewModel
         _bonos = bonos;
         BonosSeleccionables = new ObservableCollection<BonoSeleccionable>(
             bonos.Select(b => new BonoSeleccionable(b)));
+        foreach (var b in BonosSeleccionables) b.PropertyChanged += (_, _) => OnPropertyChanged(nameof(Seleccionados));
         ImprimirCommand = new RelayCommand(Imprimir);
         CerrarCommand = new RelayCommand(Cerrar);
         SeleccionarTodosCommand = new RelayCommand(SeleccionarTodos);

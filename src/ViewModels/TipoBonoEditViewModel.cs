@@ -113,16 +113,16 @@ public class TipoBonoEditViewModel : BaseViewModel
             entidad.Color = Color;
             entidad.Icono = Icono;
 
-            // Saving before logging means a new row's Id is known when it is passed as entityId.
+            // Saving before logging means a new row's Id is known when it is passed as entidadId.
             await db.SaveChangesAsync();
 
             // If logging throws, the row is already saved, yet the error message is shown and the
             // dialog stays open.
             await HistorialService.LogAsync(
                 $"Tipo de bono {(_esNuevo ? "creado" : "actualizado")}: {entidad.Nombre}",
-                logType: "Bonos",
-                entityType: "TipoBono",
-                entityId: entidad.Id);
+                tipoAccion: "Bonos",
+                entidad: "TipoBono",
+                entidadId: entidad.Id);
 
             // True tells the caller the pass type was saved. Cancelar passes false.
             CloseAction?.Invoke(true);
