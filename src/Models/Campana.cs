@@ -25,10 +25,8 @@ namespace ClubManager.Models
         // Se guarda como CampanaOpcion (tabla auxiliar)
         // Ej: "Oro", "Plata", "Bronce", "Individual", "Familiar"
 
-        // TipoVariante indica QUÉ tipo de opción es este campo
-        // 0 = Texto libre
-        // 1 = Selección única (radio)
-        // 2 = Selección múltiple (check)
+        // TipoVariante indica QUÉ tipo de opción es este campo, como texto:
+        // "Talla", "Color", "Número" o "Personalizado"; null = sin variante
         [MaxLength(50)]
         public string? TipoVariante { get; set; }
 

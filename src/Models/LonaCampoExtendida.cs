@@ -62,10 +62,7 @@ namespace ClubManager.Models
         // Propiedades calculadas extendidas
         public string UbicacionTexto { get; private set; } = "";
         public string DimensionesTexto { get; private set; } = "";
-        /// <summary>
-        /// Despite the name PrecioPorMes, the label says "/Año".
-        /// </summary>
-        public string PrecioFormateado => $"€{PrecioPorMes:N2}/Año";
+        public string PrecioFormateado => $"€{PrecioPorMes:N2}/mes";
         public string PatrocinadorActual { get; private set; } = "";
         public string EstadoTexto { get; private set; } = "";
         public string ColorEstado { get; private set; } = "";

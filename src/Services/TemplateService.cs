@@ -489,6 +489,11 @@ public class TemplateService : ITemplateService
             }
             
             await context.SaveChangesAsync();
+
+            // Only one ticket template is the default.
+            if (entidad.EsPredeterminada)
+                await context.PlantillasEntradaBD.Where(p => p.Id != entidad.Id && p.EsPredeterminada)
+                    .ExecuteUpdateAsync(s => s.SetProperty(p => p.EsPredeterminada, false));
             
             // Guardar ID si era nueva
             if (esNueva)

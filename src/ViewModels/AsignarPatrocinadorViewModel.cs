@@ -254,7 +254,7 @@ public class AsignarPatrocinadorViewModel : BaseViewModel
 
             // Cargar patrocinadores activos
             var patrocinadoresDisponibles = await context.Patrocinadores
-                .Where(p => p.Activo)
+                .Where(p => p.Activo && p.TemporadaId == _lonaCampo.TemporadaId)
                 .OrderBy(p => p.Nombre)
                 .ToListAsync();
 

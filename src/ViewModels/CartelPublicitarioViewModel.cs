@@ -457,9 +457,9 @@ namespace ClubManager.ViewModels
 
                     // Log historial
                     await HistorialService.LogAsync(
-                        descripcion: $"Eliminado colaborador: {colaborador.NombreCompleto}",
-                        categoria: "Carteles",
-                        entidadTipo: "CartelPublicitario",
+                        accion: $"Eliminado colaborador: {colaborador.NombreCompleto}",
+                        tipoAccion: "Carteles",
+                        entidad: "CartelPublicitario",
                         entidadId: colaborador.CartelPublicitario.Id);
 
                     LoadDataAsync();
@@ -492,9 +492,9 @@ namespace ClubManager.ViewModels
 
                 // Log historial
                 await HistorialService.LogAsync(
-                    descripcion: $"Cambio de estado colaborador: {colaborador.NombreCompleto} - {(colaborador.CartelPublicitario.Activo ? "Activado" : "Desactivado")}",
-                    categoria: "Carteles",
-                    entidadTipo: "CartelPublicitario",
+                    accion: $"Cambio de estado colaborador: {colaborador.NombreCompleto} - {(colaborador.CartelPublicitario.Activo ? "Activado" : "Desactivado")}",
+                    tipoAccion: "Carteles",
+                    entidad: "CartelPublicitario",
                     entidadId: colaborador.CartelPublicitario.Id);
 
                 LoadDataAsync();
@@ -525,9 +525,9 @@ namespace ClubManager.ViewModels
 
                 // Log historial
                 await HistorialService.LogAsync(
-                    descripcion: $"Cambio de pago colaborador: {colaborador.NombreCompleto} - {(colaborador.CartelPublicitario.EstaPagado ? "Marcado como pagado" : "Marcado como pendiente")}",
-                    categoria: "Carteles",
-                    entidadTipo: "CartelPublicitario",
+                    accion: $"Cambio de pago colaborador: {colaborador.NombreCompleto} - {(colaborador.CartelPublicitario.EstaPagado ? "Marcado como pagado" : "Marcado como pendiente")}",
+                    tipoAccion: "Carteles",
+                    entidad: "CartelPublicitario",
                     entidadId: colaborador.CartelPublicitario.Id);
 
                 LoadDataAsync();
@@ -564,9 +564,9 @@ namespace ClubManager.ViewModels
 
                     // Log historial
                     await HistorialService.LogAsync(
-                        descripcion: $"Foto actualizada para colaborador: {colaborador.NombreCompleto}",
-                        categoria: "Carteles",
-                        entidadTipo: "CartelPublicitario",
+                        accion: $"Foto actualizada para colaborador: {colaborador.NombreCompleto}",
+                        tipoAccion: "Carteles",
+                        entidad: "CartelPublicitario",
                         entidadId: colaborador.CartelPublicitario.Id);
 
                     LoadDataAsync();
@@ -643,8 +643,8 @@ namespace ClubManager.ViewModels
                 {
                     // Log the print action
                     await HistorialService.LogAsync(
-                        descripcion: $"Impreso listado de cartel publicitario - {ColaboradoresFiltered.Count} elementos",
-                        categoria: "Impresion"
+                        accion: $"Impreso listado de cartel publicitario - {ColaboradoresFiltered.Count} elementos",
+                        tipoAccion: "Impresion"
                     );
                 }
             }
@@ -752,8 +752,8 @@ namespace ClubManager.ViewModels
 
                     // Log historial
                     await HistorialService.LogAsync(
-                        descripcion: $"Eliminados {colaboradores.Count} colaboradores en lote",
-                        categoria: "Carteles");
+                        accion: $"Eliminados {colaboradores.Count} colaboradores en lote",
+                        tipoAccion: "Carteles");
 
                     LoadDataAsync();
                     MessageBox.Show($"{colaboradores.Count} colaborador(es) eliminado(s) correctamente.", "Éxito",
@@ -816,8 +816,8 @@ namespace ClubManager.ViewModels
 
                     // Log historial
                     await HistorialService.LogAsync(
-                        descripcion: $"Acción '{action}' aplicada a {selectedItems.Count} colaboradores",
-                        categoria: "Carteles");
+                        accion: $"Acción '{action}' aplicada a {selectedItems.Count} colaboradores",
+                        tipoAccion: "Carteles");
 
                     // The list is reloaded before the success message. The message box blocks, and
                     // the grid should already show the new values while it is open.

@@ -194,6 +194,7 @@ public class EditarLonaViewModel : BaseViewModel
         if (dialog.ShowDialog() == true)
         {
             LonaCampo.RutaFoto = dialog.FileName;
+            OnPropertyChanged(nameof(LonaCampo));
         }
     }
 

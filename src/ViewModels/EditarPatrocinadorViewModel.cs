@@ -89,9 +89,9 @@ public class EditarPatrocinadorViewModel : BaseViewModel
             // Verificar duplicados
             if (await ExisteNombreDuplicado())
             {
-                // The duplicate check runs on both create and edit. Names are compared across all
-                // seasons, not just this one. The sponsor's own Id is excluded, so an edit that
-                // keeps its name passes.
+                // The duplicate check runs on both create and edit. Names are compared within the
+                // sponsor's season. The sponsor's own Id is excluded, so an edit that keeps its
+                // name passes.
                 System.Windows.MessageBox.Show($"Ya existe un patrocinador con el nombre '{Patrocinador.Nombre}'.\n\n" +
                     "Por favor, elija un nombre diferente.", "Nombre Duplicado",
                     MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -187,6 +187,7 @@ public class EditarPatrocinadorViewModel : BaseViewModel
         if (dialog.ShowDialog() == true)
         {
             Patrocinador.RutaFoto = dialog.FileName;
+            OnPropertyChanged(nameof(Patrocinador));
         }
     }
 
@@ -202,6 +203,7 @@ public class EditarPatrocinadorViewModel : BaseViewModel
         if (dialog.ShowDialog() == true)
         {
             Patrocinador.RutaLogo = dialog.FileName;
+            OnPropertyChanged(nameof(Patrocinador));
         }
     }
 
@@ -247,7 +249,8 @@ public class EditarPatrocinadorViewModel : BaseViewModel
         using var context = new ClubDbContext();
         // Case-insensitive: "Bar Central" collides with "bar central".
         return await context.Patrocinadores
-            .AnyAsync(p => p.Nombre.ToLower() == Patrocinador.Nombre.ToLower() && p.Id != Patrocinador.Id);
+            .AnyAsync(p => p.Nombre.ToLower() == Patrocinador.Nombre.ToLower() && p.Id != Patrocinador.Id &&
+                           p.TemporadaId == Patrocinador.TemporadaId);
     }
 
     private bool IsValidEmail(string email)

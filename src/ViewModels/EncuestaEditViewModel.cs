@@ -378,7 +378,9 @@ public class EncuestaEditViewModel : BaseViewModel
             // Guardar preguntas
             foreach (var pe in Preguntas)
             {
-                var preguntaDb = pe.Pregunta;
+                // Existing questions are written through the row tracked by this context, not the
+                // detached copy the dialog loaded.
+                var preguntaDb = pe.Pregunta.Id == 0 ? pe.Pregunta : encuesta.Preguntas.First(p => p.Id == pe.Pregunta.Id);
                 preguntaDb.Texto = pe.Texto;
                 preguntaDb.Descripcion = pe.Descripcion;
                 preguntaDb.TipoPregunta = pe.TipoPregunta;
@@ -391,8 +393,8 @@ public class EncuestaEditViewModel : BaseViewModel
                 preguntaDb.EtiquetaMaxima = pe.EtiquetaMaxima;
                 preguntaDb.MaxCaracteres = pe.MaxCaracteres;
 
-                // The entity objects held in the dialog are reused; those with id 0 are attached
-                // as new rows, existing ones have their fields copied onto them.
+                // New questions (id 0) are the dialog's own objects, attached as new rows; existing
+                // ones are the tracked rows, with the fields copied onto them above.
                 if (preguntaDb.Id == 0)
                 {
                     preguntaDb.Encuesta = encuesta;

@@ -194,7 +194,6 @@ namespace ClubManager.ViewModels
             var result = window.ShowDialog();
             if (result == true)
             {
-                HistorialService.Log($"Creada nueva encuesta", "Encuestas");
                 _ = LoadDataAsync();
             }
         }
@@ -209,7 +208,6 @@ namespace ClubManager.ViewModels
             var result = window.ShowDialog();
             if (result == true)
             {
-                HistorialService.Log($"Editada encuesta: {item.Nombre}", "Encuestas", "Encuesta", item.Id);
                 _ = LoadDataAsync();
             }
         }

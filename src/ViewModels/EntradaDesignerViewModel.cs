@@ -387,7 +387,9 @@ namespace ClubManager.ViewModels
                 FechaCreacion       = DateTime.UtcNow,
                 FechaModificacion   = DateTime.UtcNow,
                 JsonDiseno          = "",
-                EsPredeterminada    = false
+                EsPredeterminada    = false,
+                // Seeded category 2, "Entradas de Partido" (CategoriaPlantillaConfiguration).
+                CategoriaPlantillaId = 2
             };
 
         // =====================================================
@@ -802,6 +804,9 @@ namespace ClubManager.ViewModels
                     // Reemplazar el visual completo para regenerar el barcode
                     ReemplazarVisual(cb);
                     break;
+                case ElementoImagen im:
+                    ReemplazarVisual(im);
+                    break;
             }
 
             SincronizarElementosDeferred();
@@ -913,6 +918,8 @@ namespace ClubManager.ViewModels
             tb.FontWeight = e.IsBold   ? FontWeights.Bold   : FontWeights.Normal;
             tb.FontStyle  = e.IsItalic ? FontStyles.Italic  : FontStyles.Normal;
             tb.TextDecorations = e.IsUnderline ? TextDecorations.Underline : null;
+            tb.TextAlignment = e.TextAlignment;
+            tb.TextWrapping  = e.WordWrap ? TextWrapping.Wrap : TextWrapping.NoWrap;
         }
 
         private FrameworkElement CrearImagenUI(ElementoImagen e)
@@ -1100,6 +1107,7 @@ namespace ClubManager.ViewModels
             tb.FontWeight = e.IsBold   ? FontWeights.Bold   : FontWeights.Normal;
             tb.FontStyle  = e.IsItalic ? FontStyles.Italic  : FontStyles.Normal;
             tb.TextDecorations = e.IsUnderline ? TextDecorations.Underline : null;
+            tb.TextAlignment = e.TextAlignment;
         }
 
         private FrameworkElement CrearElementoError(ElementoTarjeta e, string msg)
@@ -1312,7 +1320,7 @@ namespace ClubManager.ViewModels
                 ZIndex         = NuevoZIndex(),
                 Texto          = "Nuevo texto",
                 FontFamily     = "Arial",
-                FontSize       = ENTRADA_ANCHO_CM,
+                FontSize       = 14,
                 Color          = System.Windows.Media.Colors.Black,
                 TextAlignment  = System.Windows.TextAlignment.Left
             };

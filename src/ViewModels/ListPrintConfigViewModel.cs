@@ -1091,7 +1091,7 @@ namespace ClubManager.ViewModels
                 new() { Key="Nombre",          DisplayName="Nombre",          IsSelected=true,  Order=order++ },
                 new() { Key="Ubicacion",       DisplayName="Ubicación",       IsSelected=true,  Order=order++ },
                 new() { Key="Estado",          DisplayName="Estado",          IsSelected=true,  Order=order++ },
-                new() { Key="PrecioAnual",     DisplayName="Precio/Año",      IsSelected=true,  Order=order++ },
+                new() { Key="PrecioAnual",     DisplayName="Precio/Mes",      IsSelected=true,  Order=order++ },
                 new() { Key="Patrocinador",    DisplayName="Patrocinador",    IsSelected=true,  Order=order++ },
                 new() { Key="Pagado",          DisplayName="Pagado",          IsSelected=true,  Order=order++ },
                 new() { Key="PersonaContacto", DisplayName="Persona Contacto",IsSelected=true,  Order=order++ },

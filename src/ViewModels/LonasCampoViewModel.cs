@@ -233,8 +233,7 @@ namespace ClubManager.ViewModels
         }
 
         /// <summary>
-        /// async void: exceptions from the sponsor check below sit outside any try and are not
-        /// caught here.
+        /// async void: a failure of the sponsor check is shown and ends the delete.
         /// </summary>
         private async void DeleteLona(LonaCampoExtendida? lona)
         {
@@ -244,8 +243,18 @@ namespace ClubManager.ViewModels
             using var context = new ClubDbContext();
 
             // Verificar si tiene patrocinadores asignados
-            var tienePatrocinadores = await context.LonasPatrocinador
-                .AnyAsync(lp => lp.LonaCampoId == lona.Id && lp.Activa);
+            bool tienePatrocinadores;
+            try
+            {
+                tienePatrocinadores = await context.LonasPatrocinador
+                    .AnyAsync(lp => lp.LonaCampoId == lona.Id && lp.Activa);
+            }
+            catch (Exception ex)
+            {
+                System.Windows.MessageBox.Show($"Error al eliminar lona: {ex.Message}", "Error",
+                               System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                return;
+            }
 
             // Only active sponsor links block deletion; inactive ones do not count.
             if (tienePatrocinadores)
@@ -547,10 +556,10 @@ namespace ClubManager.ViewModels
             var disponibles = LonasFiltered.Count(l => l.LonaCampo.Estado == EstadoLona.Disponible);
             var ocupadas = LonasFiltered.Count(l => l.LonaCampo.Estado == EstadoLona.Ocupada);
             // Adds PrecioPorMes of occupied rows only. For example, two occupied banners at 100
-            // and 150 give 250, shown with the current culture's currency format.
+            // and 150 give 250 a month, shown with the current culture's currency format.
             var ingresosTotales = LonasFiltered.Where(l => l.LonaCampo.Estado == EstadoLona.Ocupada).Sum(l => l.PrecioPorMes);
 
-            SubTitle = $"{total} lonas ({disponibles} disponibles, {ocupadas} ocupadas) - Ingresos: {ingresosTotales:C}/año";
+            SubTitle = $"{total} lonas ({disponibles} disponibles, {ocupadas} ocupadas) - Ingresos: {ingresosTotales:C}/mes";
         }
 
         private void UpdateCanEdit()

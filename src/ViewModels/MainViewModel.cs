@@ -76,7 +76,15 @@ namespace ClubManager.ViewModels
 
             Agregar("Bienvenida", true, () => new WelcomeViewModel { TemporadaActual = Temporada.Nombre });
             Agregar("Panel", permisos?.CanAccessDashboard == true, () => new DashboardView(Temporada));
+            Agregar("Diseñador de entradas", permisos?.CanAccessTemplates == true, () => new EntradaDesignerViewModel(Temporada));
             Agregar("Bonos", permisos?.CanAccessBonos == true, () => new BonosViewModel(Temporada));
+            Agregar("Patrocinadores", permisos?.CanAccessPatrocinadores == true, () => new PatrocinadoresViewModel(Temporada));
+            Agregar("Lonas de campo", permisos?.CanAccessLonasCampo == true, () => new LonasCampoViewModel(Temporada));
+            Agregar("Cartel publicitario", permisos?.CanAccessCartelPublicitario == true, () => new CartelPublicitarioView(Temporada));
+            Agregar("Presupuestos", permisos?.CanAccessPresupuestos == true, () => new PresupuestosViewModel(Temporada));
+            Agregar("Campañas", permisos?.CanAccessCampanas == true, () => new CampanasViewModel(Temporada));
+            Agregar("Encuestas", permisos?.CanAccessEncuestas == true, () => new EncuestasViewModel(Temporada));
+            Agregar("Sorteos", permisos?.CanAccessSorteos == true, () => new SorteosViewModel(Temporada));
             Agregar("Usuarios", permisos?.CanAccessUsuarios == true, () => new PermisosViewModel());
             Agregar("Configuración", permisos?.CanAccessConfiguracion == true, () => new ConfiguracionView(Temporada));
 

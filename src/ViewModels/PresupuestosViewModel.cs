@@ -436,9 +436,9 @@ public class PresupuestosViewModel : BaseViewModel
 
     private void CalcularProyeccion()
     {
-        // When the budget has no Temporada object attached, the projection falls back to the real
-        // balance with no extrapolation.
-        if (_presupuestoActual?.Temporada is not { } temporada)
+        // The season's dates come from _temporada; with no season the projection falls back to the
+        // real balance with no extrapolation.
+        if (_temporada is not { } temporada)
         {
             ProyeccionBalanceFin = BalanceReal;
             return;
@@ -491,7 +491,7 @@ public class PresupuestosViewModel : BaseViewModel
             };
             ctx.PresupuestoLineas.Add(linea);
             await ctx.SaveChangesAsync();
-            await HistorialService.LogAsync("Presupuesto: línea añadida", "Crear", detalle: $"'{linea.Concepto}' ({NuevaCategoria.Nombre}) — {linea.ImportePresupuestado:N2} €");
+            await HistorialService.LogAsync("Presupuesto: línea añadida", "Crear", detalles: $"'{linea.Concepto}' ({NuevaCategoria.Nombre}) — {linea.ImportePresupuestado:N2} €");
             // The form is reset only after a successful save, so a failed insert keeps what the
             // user typed.
             NuevoConcepto = "";
@@ -532,7 +532,7 @@ public class PresupuestosViewModel : BaseViewModel
                 ctx.PresupuestoMensuales.RemoveRange(linea.DesgloseMensual);
                 ctx.PresupuestoLineas.Remove(linea);
                 await ctx.SaveChangesAsync();
-                await HistorialService.LogAsync("Presupuesto: línea eliminada", "Eliminar", detalle: $"'{linea.Concepto}'");
+                await HistorialService.LogAsync("Presupuesto: línea eliminada", "Eliminar", detalles: $"'{linea.Concepto}'");
             }
             // Reloads even when the row was already gone, so the grid drops lines that no longer
             // exist.
@@ -627,7 +627,7 @@ public class PresupuestosViewModel : BaseViewModel
             }
             await ctx.SaveChangesAsync();
             await HistorialService.LogAsync("Presupuesto guardado", "Editar",
-                detalle: $"Presupuesto '{_presupuestoActual.Nombre}'");
+                detalles: $"Presupuesto '{_presupuestoActual.Nombre}'");
             RecalcularResumen();
             MessageBox.Show("Presupuesto guardado correctamente.", "Guardado",
                 MessageBoxButton.OK, MessageBoxImage.Information);
@@ -674,7 +674,7 @@ public class PresupuestosViewModel : BaseViewModel
 
             // Written as UTF-8 so accented headers such as Categoría survive.
             await File.WriteAllTextAsync(dialog.FileName, sb.ToString(), Encoding.UTF8);
-            await HistorialService.LogAsync("Presupuesto exportado", "Exportar", detalle: dialog.FileName);
+            await HistorialService.LogAsync("Presupuesto exportado", "Exportar", detalles: dialog.FileName);
             MessageBox.Show("Exportación completada.", "Exportar",
                 MessageBoxButton.OK, MessageBoxImage.Information);
         }
@@ -749,7 +749,7 @@ public class PresupuestosViewModel : BaseViewModel
             }
             await ctx.SaveChangesAsync();
             await HistorialService.LogAsync("Presupuesto: copiado desde anterior", "Crear",
-                detalle: $"{copiadas} líneas copiadas de {anterior.Nombre}");
+                detalles: $"{copiadas} líneas copiadas de {anterior.Nombre}");
             await CargarPresupuestoAsync();
             MessageBox.Show($"Se copiaron {copiadas} líneas desde {anterior.Nombre}.", "Copiado",
                 MessageBoxButton.OK, MessageBoxImage.Information);
@@ -805,7 +805,7 @@ public class PresupuestosViewModel : BaseViewModel
 
             await ctx.SaveChangesAsync();
             await HistorialService.LogAsync("Presupuesto: auto-cálculo", "Editar",
-                detalle: $"{actualizadas} líneas actualizadas");
+                detalles: $"{actualizadas} líneas actualizadas");
             await CargarPresupuestoAsync();
             MessageBox.Show($"Se actualizaron {actualizadas} líneas con datos reales.", "Auto-cálculo",
                 MessageBoxButton.OK, MessageBoxImage.Information);
@@ -847,7 +847,7 @@ public class PresupuestosViewModel : BaseViewModel
 
         // Lonas publicitarias (importe mensual x 12)
         result["Lonas"] = await ctx.LonasPatrocinador
-            .Where(lp => lp.Activa && lp.EstaPagado)
+            .Where(lp => lp.LonaCampo!.TemporadaId == tid && lp.Activa && lp.EstaPagado)
             .SumAsync(lp => lp.MontoMensual * 12);
 
         // Entradas usadas
@@ -898,7 +898,7 @@ public class PresupuestosViewModel : BaseViewModel
                     p.FechaCierre = DateTime.UtcNow;
                 await ctx.SaveChangesAsync();
                 await HistorialService.LogAsync("Presupuesto: estado cambiado", "Editar",
-                    detalle: $"→ {nuevoEstado}");
+                    detalles: $"→ {nuevoEstado}");
                 // Reloading refreshes PuedeEditar, which depends on the new state through
                 // EsEditable.
                 await CargarPresupuestoAsync();

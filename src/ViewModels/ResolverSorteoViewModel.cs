@@ -121,7 +121,7 @@ public class ResolverSorteoViewModel : BaseViewModel
         {
             using var ctx = new ClubDbContext();
             var sorteo = await ctx.Sorteos
-                .Include(s => s.Premios.OrderBy(p => p.Orden))
+                .Include(s => s.Premios.OrderBy(p => p.Orden)).ThenInclude(p => p.Ganadores)
                 .Include(s => s.Participantes)
                 .FirstOrDefaultAsync(s => s.Id == _sorteo.Id);
 
@@ -132,7 +132,8 @@ public class ResolverSorteoViewModel : BaseViewModel
             _premios = sorteo.Premios.ToList();
 
             PremiosDisponibles.Clear();
-            foreach (var p in _premios) PremiosDisponibles.Add(p);
+            // A prize is offered while it has fewer winners than its Cantidad.
+            foreach (var p in _premios.Where(p => p.Ganadores.Count < p.Cantidad)) PremiosDisponibles.Add(p);
             // Setting the first prize through the property also resets the result area.
             PremioSeleccionado = PremiosDisponibles.FirstOrDefault();
 
@@ -161,8 +162,8 @@ public class ResolverSorteoViewModel : BaseViewModel
         if (_participantes.Count == 0) return;
 
         // Only participants with a start or end number define the span to draw from.
-        int min = _participantes.Where(p => p.NumeroDesde.HasValue).Min(p => p.NumeroDesde!.Value);
-        int max = _participantes.Where(p => p.NumeroHasta.HasValue).Max(p => p.NumeroHasta!.Value);
+        int min = _participantes.Where(p => p.NumeroDesde.HasValue).Min(p => p.NumeroDesde) ?? _sorteo.NumeroInicial;
+        int max = _participantes.Where(p => p.NumeroHasta.HasValue).Max(p => p.NumeroHasta) ?? _sorteo.NumeroInicial;
 
         int totalNumeros = max - min + 1;
         // The block holds at least NumerosPorTira numbers, or a fifth of all numbers if that is
@@ -191,8 +192,8 @@ public class ResolverSorteoViewModel : BaseViewModel
         }
         else if (!UsarRango && _participantes.Count > 0)
         {
-            int min = _participantes.Where(p => p.NumeroDesde.HasValue).Min(p => p.NumeroDesde!.Value);
-            int max = _participantes.Where(p => p.NumeroHasta.HasValue).Max(p => p.NumeroHasta!.Value);
+            int min = _participantes.Where(p => p.NumeroDesde.HasValue).Min(p => p.NumeroDesde) ?? _sorteo.NumeroInicial;
+            int max = _participantes.Where(p => p.NumeroHasta.HasValue).Max(p => p.NumeroHasta) ?? _sorteo.NumeroInicial;
             NumeroSeleccionado = CryptoRandom(min, max + 1).ToString();
         }
     }
@@ -271,6 +272,9 @@ public class ResolverSorteoViewModel : BaseViewModel
         // A winner must have been found by BuscarGanador for the selected prize. Changing the
         // prize or the method clears it.
         if (_ganadorEncontrado == null || PremioSeleccionado == null) return;
+        // Kept here: removing the prize from the bound list below can clear both.
+        var premio = PremioSeleccionado;
+        var ganador = _ganadorEncontrado;
 
         // The range values are stored only when UsarRango is set.
         int.TryParse(NumeroSeleccionado, out int numero);
@@ -282,8 +286,8 @@ public class ResolverSorteoViewModel : BaseViewModel
             using var ctx = new ClubDbContext();
             var resultado = new GanadorSorteo
             {
-                PremioId = PremioSeleccionado.Id,
-                ParticipanteId = _ganadorEncontrado.Id,
+                PremioId = premio.Id,
+                ParticipanteId = ganador.Id,
                 SorteoId = _sorteo.Id,
                 FechaResolucion = DateTime.UtcNow,
                 NumeroGanador = numero,
@@ -296,9 +300,10 @@ public class ResolverSorteoViewModel : BaseViewModel
             ctx.GanadoresSorteo.Add(resultado);
             _ganadoresConfirmados.Add(resultado);
 
-            // The prize leaves the list before the count check below. The count decides whether
-            // this confirmation settles the draw.
-            PremiosDisponibles.Remove(PremioSeleccionado!);
+            // The prize leaves the list, once it has Cantidad winners, before the count check
+            // below. The count decides whether this confirmation settles the draw.
+            premio.Ganadores.Add(resultado);
+            if (premio.Ganadores.Count >= premio.Cantidad) PremiosDisponibles.Remove(premio);
 
             if (PremiosDisponibles.Count == 0)
             {
@@ -316,7 +321,7 @@ public class ResolverSorteoViewModel : BaseViewModel
             // together.
             await ctx.SaveChangesAsync();
             System.Windows.MessageBox.Show(
-                $"✅ Ganador guardado:\n\n🏆 {PremioSeleccionado?.Nombre ?? "Premio"}\n👤 {_ganadorEncontrado.NombreCompleto}\n🎫 Nº {numero}",
+                $"✅ Ganador guardado:\n\n🏆 {premio.Nombre}\n👤 {ganador.NombreCompleto}\n🎫 Nº {numero}",
                 "Ganador confirmado",
                 System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
 

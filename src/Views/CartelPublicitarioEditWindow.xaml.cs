@@ -8,12 +8,15 @@ public partial class CartelPublicitarioEditWindow : Window
 {
     /// <summary>
     /// Builds the edit view model for the given season; the optional colaborador is passed to it as
-    /// is.
+    /// is. A save closes the window with DialogResult true.
     /// </summary>
     public CartelPublicitarioEditWindow(Temporada temporada, CartelPublicitario? colaborador = null)
     {
         InitializeComponent();
-        DataContext = new CartelPublicitarioEditViewModel(temporada, colaborador);
+        Owner = Application.Current.MainWindow;
+        var viewModel = new CartelPublicitarioEditViewModel(temporada, colaborador);
+        viewModel.RequestClose += resultado => { DialogResult = resultado; Close(); };
+        DataContext = viewModel;
     }
 
     /// <summary>

@@ -1,0 +1,116 @@
+using ClubManager.Models;
+using ClubManager.ViewModels;
+using Microsoft.EntityFrameworkCore;
+
+namespace ClubManager.Tests
+{
+    public class EntradasSeleccionYEdicionTests
+    {
+        [Fact]
+        public void SelectableTicket_RaisesSelectionChangedOnlyOnRealChanges()
+        {
+            var fila = new EntradaSelectableViewModel(new Entrada { CodigoBarras = null! });
+            var avisos = 0;
+            fila.SelectionChanged += () => avisos++;
+
+            fila.IsSelected = true;
+            fila.IsSelected = true;
+            fila.IsSelected = false;
+
+            Assert.Equal(2, avisos);
+            Assert.Equal("", fila.CodigoBarras);
+        }
+
+        [Fact]
+        public void EditTicket_WritesThroughAndCancelClosesWithoutList()
+        {
+            var entrada = new Entrada { Id = 7, TipoEntradaId = 3, CodigoBarras = "A1" };
+            var vm = new EntradaEditViewModel(new TipoEntrada { Id = 3, Nombre = "General", Precio = 10m }, entrada);
+            var cerrada = false;
+            vm.CloseAction = () => cerrada = true;
+
+            vm.CodigoBarras = "B2";
+            vm.Usada = true;
+            vm.CancelCommand.Execute(null);
+
+            Assert.Equal("Editar Entrada", vm.WindowTitle);
+            Assert.Equal("B2", entrada.CodigoBarras);
+            Assert.True(entrada.Usada);
+            Assert.True(cerrada);
+        }
+
+        [Fact]
+        public void DesignerHistoryItem_ShowsNumberDescriptionAndTime()
+        {
+            var item = new EntradaHistorialItem { Numero = 3, Descripcion = "Agregar texto", Hora = new DateTime(2026, 1, 1, 14, 5, 9) };
+            Assert.Equal("#3  Agregar texto  (14:05:09)", item.Display);
+        }
+    }
+
+    [Collection("db")]
+    public class EntradasBaseDatosTests
+    {
+        private readonly DatabaseFixture _db;
+
+        public EntradasBaseDatosTests(DatabaseFixture db) => _db = db;
+
+        private TipoEntrada NuevoTipo(Data.ClubDbContext ctx, int? plantillaId = null)
+        {
+            var temporada = new Temporada { Nombre = "Entradas " + Guid.NewGuid().ToString("N")[..8], FechaInicio = DateTime.UtcNow, FechaFin = DateTime.UtcNow.AddMonths(10) };
+            var partido = new Partido { Temporada = temporada, Jornada = "J1", Competicion = "Liga", FechaHoraInicio = DateTime.UtcNow, NombreLocal = "Local", NombreVisitante = "Visitante", EntrenadorLocal = "", EntrenadorVisitante = "" };
+            var tipo = new TipoEntrada { Partido = partido, Nombre = "Tribuna", Precio = 12m, PlantillaEntradaId = plantillaId };
+            ctx.TiposEntrada.Add(tipo);
+            ctx.SaveChanges();
+            return tipo;
+        }
+
+        [Fact]
+        public void BulkCreate_AddsUnusedUnprintedTicketsWithUniqueCodes()
+        {
+            using var ctx = _db.CreateContext();
+            var tipo = NuevoTipo(ctx);
+            ctx.Entradas.Add(new Entrada { TipoEntradaId = tipo.Id, CodigoBarras = "EXISTENTE01", Usada = true });
+            ctx.SaveChanges();
+
+            var nuevas = NuevaEntradasMasivasViewModel.CrearEntradas(ctx, tipo.Id, 25);
+
+            var guardadas = ctx.Entradas.AsNoTracking().Where(e => e.TipoEntradaId == tipo.Id).ToList();
+            Assert.Equal(26, guardadas.Count);
+            Assert.Equal(26, guardadas.Select(e => e.CodigoBarras).Distinct().Count());
+            Assert.All(nuevas, e => Assert.True(e.Id > 0 && !e.Usada && !e.Impreso && e.CodigoBarras.Length == 12));
+            Assert.True(guardadas.Single(e => e.CodigoBarras == "EXISTENTE01").Usada);
+        }
+
+        [Fact]
+        public void BulkCreate_ForAMissingTypeStoresNothing()
+        {
+            using var ctx = _db.CreateContext();
+            var antes = ctx.Entradas.Count();
+
+            Assert.Throws<DbUpdateException>(() => NuevaEntradasMasivasViewModel.CrearEntradas(ctx, int.MaxValue, 5));
+
+            using var otro = _db.CreateContext();
+            Assert.Equal(antes, otro.Entradas.Count());
+        }
+
+        [Fact]
+        public void PrintLoad_TypeBringsItsTemplateWithImages()
+        {
+            using var ctx = _db.CreateContext();
+            var plantilla = new PlantillaEntradaBD { Nombre = "Entrada club", JsonDiseno = "[]", CategoriaPlantillaId = 2 };
+            plantilla.Imagenes.Add(new ImagenPlantilla { Nombre = "logo.png", DataUri = "data:image/png;base64,AAAA" });
+            ctx.PlantillasEntradaBD.Add(plantilla);
+            ctx.SaveChanges();
+            var tipo = NuevoTipo(ctx, plantilla.Id);
+
+            // The load of TiposEntradaViewModel.PrintEntradas before PrintEntradasWindow opens.
+            using var otro = _db.CreateContext();
+            var cargada = otro.Set<PlantillaEntradaBD>().Include(p => p.Imagenes).AsNoTracking()
+                .FirstOrDefault(p => p.Id == tipo.PlantillaEntradaId!.Value);
+
+            Assert.NotNull(cargada);
+            Assert.Equal(14.0, cargada!.AnchoCm);
+            Assert.Equal("data:image/png;base64,AAAA", Assert.Single(cargada.Imagenes).DataUri);
+        }
+    }
+}
