@@ -39,12 +39,12 @@ namespace ClubManager.ViewModels
         /// <summary>
         /// Lista completa de abonados disponibles.
         /// </summary>
-        public ObservableCollection<AbonadoSeleccionItem> Todos { get; } = new ObservableCollection<AbonadoSeleccionItem>();
+        public ObservableCollection<AbonadoSelectableViewModel> Todos { get; } = new ObservableCollection<AbonadoSelectableViewModel>();
 
         /// <summary>
         /// Lista de abonados filtrada según los criterios.
         /// </summary>
-        public ObservableCollection<AbonadoSeleccionItem> Filtrados { get; } = new ObservableCollection<AbonadoSeleccionItem>();
+        public ObservableCollection<AbonadoSelectableViewModel> Filtrados { get; } = new ObservableCollection<AbonadoSelectableViewModel>();
 
         /// <summary>
         /// Lista de tipos de abono disponibles.
@@ -143,7 +143,7 @@ namespace ClubManager.ViewModels
 
             foreach (var a in abonados)
             {
-                var item = new AbonadoSeleccionItem(a);
+                var item = new AbonadoSelectableViewModel(a);
                 // The subscription keeps the summary in sync when a row's checkbox is toggled
                 // directly in the grid.
                 item.PropertyChanged += ItemOnPropertyChanged;
@@ -155,7 +155,7 @@ namespace ClubManager.ViewModels
 
         private void ItemOnPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(AbonadoSeleccionItem.IsSelected))
+            if (e.PropertyName == nameof(AbonadoSelectableViewModel.IsSelected))
             {
                 UpdateSelectionSummary();
             }
@@ -182,7 +182,7 @@ namespace ClubManager.ViewModels
         /// </summary>
         private void ApplyFilters()
         {
-            IEnumerable<AbonadoSeleccionItem> filtered = Todos;
+            IEnumerable<AbonadoSelectableViewModel> filtered = Todos;
 
             // A member-number filter that does not parse as an int, such as "12a", is ignored
             // instead of matching nothing, so the list stays unfiltered by number.

@@ -599,7 +599,7 @@ namespace ClubManager.ViewModels
                 MessageBoxImage.Question);
 
             if (resultado == MessageBoxResult.Yes)
-                CloseWindow();
+                CloseWindow(false);
         }
 
         private bool ValidarPasoActual()
@@ -889,7 +889,7 @@ namespace ClubManager.ViewModels
                 Competicion = "Liga",
                 Jornada = $"J{PartidosEditables.Count + 1}",
                 FechaHoraInicio = DateTime.SpecifyKind(
-                    FechaInicio.AddDays(PartidosEditables.Count * 14).Date.AddHours(18), DateTimeKind.Utc)
+                    FechaInicio.AddDays(PartidosEditables.Count * 14).Date.AddHours(18), DateTimeKind.Local)
             };
             PartidosEditables.Add(nuevo);
             SelectedPartido = nuevo;
@@ -1319,6 +1319,8 @@ namespace ClubManager.ViewModels
                     Jornada = editable.Jornada.Trim(),
                     Competicion = editable.Competicion.Trim(),
                     Estadio = editable.Estadio.Trim(),
+                    EntrenadorLocal = "",
+                    EntrenadorVisitante = "",
                     Estado = EstadoPartido.Programado,
                     TemporadaId = nuevaTemporadaId
                 };
@@ -1446,7 +1448,8 @@ namespace ClubManager.ViewModels
                     : ++numeroSocioActual;
 
                 // ── Barrera 2: DNI duplicado → omitir ──
-                bool dniNuevoExiste = await context.Abonados
+                bool dniNuevoExiste = !string.IsNullOrWhiteSpace(abonado.DNI) &&
+                    await context.Abonados
                     .AnyAsync(a =>
                         a.DNI == abonado.DNI &&
                         a.TemporadaId == nuevaTemporadaId);
@@ -1485,14 +1488,14 @@ namespace ClubManager.ViewModels
                     Estado = abonado.Estado,
                     Impreso = false,
                     EstaPagado = false,
-                    GestorId = abonado.GestorId != null
-                        ? gestorMap.GetValueOrDefault(abonado.GestorId.Value)
+                    GestorId = abonado.GestorId != null && gestorMap.TryGetValue(abonado.GestorId.Value, out var gestorId)
+                        ? gestorId
                         : null,
-                    PeñaId = abonado.PeñaId != null
-                        ? peñaMap.GetValueOrDefault(abonado.PeñaId.Value)
+                    PeñaId = abonado.PeñaId != null && peñaMap.TryGetValue(abonado.PeñaId.Value, out var peñaId)
+                        ? peñaId
                         : null,
-                    TipoAbonoId = abonado.TipoAbonoId != null
-                        ? tipoAbonoMap.GetValueOrDefault(abonado.TipoAbonoId.Value)
+                    TipoAbonoId = abonado.TipoAbonoId != null && tipoAbonoMap.TryGetValue(abonado.TipoAbonoId.Value, out var tipoAbonoId)
+                        ? tipoAbonoId
                         : null,
                     TemporadaId = nuevaTemporadaId,
                     FechaCreacion = DateTime.SpecifyKind(abonado.FechaCreacion, DateTimeKind.Utc)
@@ -1589,6 +1592,8 @@ namespace ClubManager.ViewModels
             {
                 context.CartelesPatrocinador.Add(new CartelPatrocinador
                 {
+                    CartelPartidoId = cartel.CartelPartidoId,
+                    PatrocinadorId = cartel.PatrocinadorId,
                     Activo = false,
                     EstaPagado = false,
                     TemporadaId = nuevaTemporadaId,
@@ -1962,15 +1967,15 @@ namespace ClubManager.ViewModels
         // ══════════════════════════════════════════
         // CIERRE
         // ══════════════════════════════════════════
-        private void CloseWindow()
+        private void CloseWindow(bool resultado = true)
         {
             foreach (Window window in Application.Current.Windows)
             {
                 // Only the wizard window bound to this view model is closed; DialogResult true
-                // tells the caller that it finished.
+                // tells the caller that it finished, false that it was cancelled.
                 if (window is AsistenteTemporadaWindow aw && aw.DataContext == this)
                 {
-                    aw.DialogResult = true;
+                    aw.DialogResult = resultado;
                     aw.Close();
                     break;
                 }

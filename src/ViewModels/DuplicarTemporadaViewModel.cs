@@ -117,9 +117,8 @@ public class PartidoEditable : BaseViewModel
     public DateTime FechaHoraInicio
     {
         get => _fechaHoraInicio;
-        // SpecifyKind only relabels the value and does not convert it, so a local time typed in
-        // keeps its clock digits and is then read as UTC.
-        set => SetProperty(ref _fechaHoraInicio, DateTime.SpecifyKind(value, DateTimeKind.Utc));
+        // A local (or unspecified) time is converted to UTC; a UTC value is kept as it is.
+        set => SetProperty(ref _fechaHoraInicio, value.Kind == DateTimeKind.Utc ? value : value.ToUniversalTime());
     }
 
     public string Jornada
@@ -144,8 +143,7 @@ public class PartidoEditable : BaseViewModel
     public string PartidoTexto => $"{NombreLocal} vs {NombreVisitante}";
     
     /// <summary>
-    /// Converts back to local time for display, so with that relabelling the time shown can differ
-    /// from the time that was entered.
+    /// Converts back to local time for display, so it shows the time that was entered.
     /// </summary>
     public string FechaTexto => FechaHoraInicio.ToLocalTime().ToString("dd/MM/yyyy HH:mm");
 
@@ -153,8 +151,8 @@ public class PartidoEditable : BaseViewModel
     {
         _nombreLocal = "";
         _nombreVisitante = "";
-        // Default start is 30 days from today at 18:00, labelled as UTC.
-        _fechaHoraInicio = DateTime.SpecifyKind(DateTime.Today.AddDays(30).AddHours(18), DateTimeKind.Utc);
+        // Default start is 30 days from today at 18:00 local time, stored as UTC.
+        _fechaHoraInicio = DateTime.Today.AddDays(30).AddHours(18).ToUniversalTime();
         _jornada = "";
         _competicion = "";
         _estadio = "";

@@ -76,6 +76,11 @@ namespace ClubManager.ViewModels
 
             Agregar("Bienvenida", true, () => new WelcomeViewModel { TemporadaActual = Temporada.Nombre });
             Agregar("Panel", permisos?.CanAccessDashboard == true, () => new DashboardView(Temporada));
+            Agregar("Temporadas", permisos?.CanAccessTemporadas == true, () => new TemporadasViewModel(Temporada));
+            Agregar("Partidos", permisos?.CanAccessPartidos == true, () => new PartidosViewModel(Temporada));
+            Agregar("Registro de partidos", permisos?.CanAccessControlAcceso == true, () => new RegistroPartidosViewModel(Temporada));
+            Agregar("Equipos", permisos?.CanAccessEquipos == true, () => new EquiposViewModel(Temporada));
+            Agregar("Entradas", permisos?.CanAccessPartidos == true, () => new EntradasViewModel(Temporada));
             Agregar("Diseñador de entradas", permisos?.CanAccessTemplates == true, () => new EntradaDesignerViewModel(Temporada));
             Agregar("Bonos", permisos?.CanAccessBonos == true, () => new BonosViewModel(Temporada));
             Agregar("Patrocinadores", permisos?.CanAccessPatrocinadores == true, () => new PatrocinadoresViewModel(Temporada));
@@ -85,6 +90,8 @@ namespace ClubManager.ViewModels
             Agregar("Campañas", permisos?.CanAccessCampanas == true, () => new CampanasViewModel(Temporada));
             Agregar("Encuestas", permisos?.CanAccessEncuestas == true, () => new EncuestasViewModel(Temporada));
             Agregar("Sorteos", permisos?.CanAccessSorteos == true, () => new SorteosViewModel(Temporada));
+            Agregar("Peticiones web", permisos?.CanAccessPeticionesWeb == true, () => new PeticionesWebViewModel(Temporada));
+            Agregar("Web", permisos?.CanEditWeb == true, () => new WebConfigViewModel());
             Agregar("Usuarios", permisos?.CanAccessUsuarios == true, () => new PermisosViewModel());
             Agregar("Configuración", permisos?.CanAccessConfiguracion == true, () => new ConfiguracionView(Temporada));
 

@@ -59,6 +59,7 @@ namespace ClubManager.ViewModels
                     Estadio = value?.Estadio ?? "";
                     EntrenadorLocal = value?.Entrenador ?? "";
                     EsEquipoPrincipalLocal = value?.EsEquipoPropio ?? false;
+                    OnPropertyChanged(string.Empty); // the copied fields are plain properties
                 }
             }
         }
@@ -78,6 +79,7 @@ namespace ClubManager.ViewModels
                     NombreVisitante = value?.Nombre ?? "";
                     EntrenadorVisitante = value?.Entrenador ?? "";
                     EsEquipoPrincipalVisitante = value?.EsEquipoPropio ?? false;
+                    OnPropertyChanged(string.Empty); // the copied fields are plain properties
                 }
             }
         }
@@ -203,6 +205,79 @@ namespace ClubManager.ViewModels
         public ICommand QuitarAbonadoMultiItemCommand { get; }
         public ICommand AbrirBusquedaAbonadosCommand { get; }
         public ICommand VaciarAbonadosMultiCommand { get; }
+
+        /// <summary>
+        /// A null match opens the form for a new one in this season; otherwise its stored values are
+        /// copied in, the start and gate times converted from UTC to local time.
+        /// </summary>
+        public PartidoEditViewModel(Temporada temporada, Partido? partido)
+        {
+            _temporada = temporada;
+            _originalPartido = partido;
+            _isEditing = partido != null;
+
+            using (var ctx = new ClubDbContext())
+            {
+                var equipos = ctx.Equipos
+                    .Where(e => e.TemporadaId == temporada.Id)
+                    .OrderBy(e => e.Nombre)
+                    .ToList();
+                EquiposLocal = new ObservableCollection<Equipo>(equipos);
+                EquiposVisitante = new ObservableCollection<Equipo>(equipos);
+            }
+            EstadosDisponibles = new ObservableCollection<EstadoPartido>(Enum.GetValues<EstadoPartido>());
+            PuertasAcceso = new ObservableCollection<string>();
+            MétodosValidación = new ObservableCollection<string>();
+
+            SaveCommand = new RelayCommand(SavePartido);
+            CancelCommand = new RelayCommand(Cancel);
+            AgregarAbonadoMultiCommand = new RelayCommand(AgregarAbonadoMulti);
+            QuitarAbonadoMultiCommand = new RelayCommand(QuitarAbonadoMulti, () => AbonadoMultiSeleccionado != null);
+            QuitarAbonadoMultiItemCommand = new RelayCommand<Abonado>(a => { if (a != null) QuitarAbonadoIndividual(a); }, a => a != null);
+            AbrirBusquedaAbonadosCommand = new RelayCommand(AbrirBusquedaAbonados);
+            VaciarAbonadosMultiCommand = new RelayCommand(VaciarListaMulti, () => AbonadosMultiAcceso.Any());
+
+            // A new match takes the entity's defaults (state, duration, access flags) and today
+            // at 18:00.
+            var p = partido ?? new Partido { FechaHoraInicio = DateTime.Today.AddHours(18).ToUniversalTime() };
+
+            // The teams go to their fields directly, so their setters do not overwrite the names,
+            // city, stadium and coaches stored with the match.
+            _equipoLocal = EquiposLocal.FirstOrDefault(e => e.Id == p.IdEquipoLocal);
+            _equipoVisitante = EquiposVisitante.FirstOrDefault(e => e.Id == p.IdEquipoVisitante);
+            IdEquipoLocal = p.IdEquipoLocal;
+            IdEquipoVisitante = p.IdEquipoVisitante;
+            EsEquipoPrincipalLocal = _equipoLocal?.EsEquipoPropio ?? false;
+            EsEquipoPrincipalVisitante = _equipoVisitante?.EsEquipoPropio ?? false;
+
+            Jornada = p.Jornada;
+            Competicion = p.Competicion;
+            var inicioLocal = ForceUtc(p.FechaHoraInicio).ToLocalTime();
+            FechaHoraInicio = inicioLocal;
+            FechaHoraInicioDate = inicioLocal.Date;
+            HoraInicio = inicioLocal;
+            DuracionEstimada = p.DuracionEstimada;
+            Estado = p.Estado;
+            Ciudad = p.Ciudad ?? "";
+            Estadio = p.Estadio ?? "";
+            NombreLocal = p.NombreLocal ?? "";
+            EntrenadorLocal = p.EntrenadorLocal ?? "";
+            NombreVisitante = p.NombreVisitante ?? "";
+            EntrenadorVisitante = p.EntrenadorVisitante ?? "";
+            MarcadorLocal = p.MarcadorLocal;
+            MarcadorVisitante = p.MarcadorVisitante;
+
+            AforoTotal = p.AforoTotal;
+            FechaInicioVenta = p.FechaInicioVenta?.Date;
+            FechaFinVenta = p.FechaFinVenta?.Date;
+            RegistroSocios = p.RegistroSocios;
+            HoraAperturaPuertasTime = p.HoraAperturaPuertas.HasValue ? ForceUtc(p.HoraAperturaPuertas.Value).ToLocalTime() : null;
+            HoraCierrePuertasTime = p.HoraCierrePuertas.HasValue ? ForceUtc(p.HoraCierrePuertas.Value).ToLocalTime() : null;
+            ControlDobleEntrada = p.ControlDobleEntrada;
+            RegistroAccesosEnBD = p.RegistroAccesosEnBD;
+
+            if (_isEditing) CargarAbonadosMultiAcceso(p.Id);
+        }
 
         // ==================== MÉTODOS SENCILLOS PRIMERO ====================
         private static DateTime ForceUtc(DateTime dt) => DateTime.SpecifyKind(dt, DateTimeKind.Utc);

@@ -27,13 +27,13 @@ namespace ClubManager.ViewModels
         public DateTime FechaPartido => Partido.FechaHoraInicio;
 
         /// <summary>
-        /// The first "Escudo" image with a non-blank data URI wins; RutaEscudo is used only when
-        /// there is none.
+        /// The first "escudo" image (any case) with a non-blank data URI wins; RutaEscudo is used
+        /// only when there is none.
         /// </summary>
-        public string? EscudoLocal => EquipoLocal?.Imagenes?.FirstOrDefault(i => i.Tipo == "Escudo" && !string.IsNullOrWhiteSpace(i.DataUri))?.DataUri
+        public string? EscudoLocal => EquipoLocal?.Imagenes?.FirstOrDefault(i => string.Equals(i.Tipo, "Escudo", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrWhiteSpace(i.DataUri))?.DataUri
             ?? EquipoLocal?.RutaEscudo;
 
-        public string? EscudoVisitante => EquipoVisitante?.Imagenes?.FirstOrDefault(i => i.Tipo == "Escudo" && !string.IsNullOrWhiteSpace(i.DataUri))?.DataUri
+        public string? EscudoVisitante => EquipoVisitante?.Imagenes?.FirstOrDefault(i => string.Equals(i.Tipo, "Escudo", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrWhiteSpace(i.DataUri))?.DataUri
             ?? EquipoVisitante?.RutaEscudo;
 
         public ImageSource? EscudoLocalImage => DataUriToImageSource(EscudoLocal);

@@ -613,7 +613,7 @@ namespace ClubManager.ViewModels
 
         // ── Transferir campañas seleccionadas al abonado ──────────────────
 
-        private static void TransferirCampanas(ClubDbContext ctx, string? campanasJson, int abonadoId)
+        internal static void TransferirCampanas(ClubDbContext ctx, string? campanasJson, int abonadoId)
         {
             // A null, empty or whitespace JSON value means no campaigns were chosen.
             if (string.IsNullOrWhiteSpace(campanasJson)) return;

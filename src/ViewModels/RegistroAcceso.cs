@@ -107,9 +107,9 @@ namespace ClubManager.ViewModels
         
         private static string Capitalizar(string valor)
 {
-    // Null, empty or blank input is returned unchanged, so a null here stays null in TipoAcceso.
+    // Empty or blank input is returned unchanged, and a null becomes "", so TipoAcceso is never null.
     if (string.IsNullOrWhiteSpace(valor))
-        return valor;
+        return valor ?? "";
 
     // Capitalizes only the first letter of each underscore-separated part and keeps the rest as
     // is, so "abonado_salida" becomes "Abonado_Salida". Empty parts from doubled underscores are

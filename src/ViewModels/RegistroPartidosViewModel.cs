@@ -126,6 +126,7 @@ public class RegistroPartidosViewModel : BaseViewModel
         ActualizarCommand = new RelayCommand(async () => await CargarDatosAsync());
         ExportarCommand = new RelayCommand(Exportar);
         VerRegistroCommand = new RelayCommand<object?>(VerRegistro);
+        VerDetalleCommand = new RelayCommand<object?>(VerDetalle);
     }
 
     private async Task CargarDatosAsync()
@@ -192,13 +193,12 @@ public class RegistroPartidosViewModel : BaseViewModel
         var context = sharedContext ?? new ClubDbContext();
         try
         {
-            // Any Id that is not positive, including the 0 of "Todas las temporadas" or a null
-            // selection, falls back to the season passed to the constructor. So choosing "all
-            // seasons" still queries only that one season.
-            var temporadaId = TemporadaSeleccionada?.Id > 0 ? TemporadaSeleccionada.Id : _temporada.Id;
+            // The 0 of "Todas las temporadas" takes every season; a null selection falls back to
+            // the season passed to the constructor.
+            var temporadaId = TemporadaSeleccionada?.Id ?? _temporada.Id;
 
             var partidos = await context.Partidos
-                .Where(p => p.TemporadaId == temporadaId)
+                .Where(p => temporadaId == 0 || p.TemporadaId == temporadaId)
                 .ToListAsync();
 
             var previousSelection = _selectedTab?.Nombre;
@@ -242,19 +242,17 @@ public class RegistroPartidosViewModel : BaseViewModel
 
             using var context = new ClubDbContext();
 
-            var temporadaId = TemporadaSeleccionada?.Id > 0 ? TemporadaSeleccionada.Id : _temporada.Id;
+            var temporadaId = TemporadaSeleccionada?.Id ?? _temporada.Id;
 
             var equipos = await context.Equipos
                 .Include(e => e.Imagenes)
-                .Where(e => e.TemporadaId == temporadaId)
+                .Where(e => temporadaId == 0 || e.TemporadaId == temporadaId)
                 .ToListAsync();
-            // Null when the season has no own team, and PartidoFiltrado then receives null.
-            var equipoPropio = equipos.FirstOrDefault(e => e.EsEquipoPropio);
 
             var query = context.Partidos
                 .Include(p => p.Temporada)
                 .Include(p => p.Accesos)
-                .Where(p => p.TemporadaId == temporadaId);
+                .Where(p => temporadaId == 0 || p.TemporadaId == temporadaId);
 
             // Filtro por pestaña de competición
             if (_selectedTab != null && !_selectedTab.EsTodos)
@@ -268,9 +266,10 @@ public class RegistroPartidosViewModel : BaseViewModel
             // Filtrar por equipo
             if (!string.IsNullOrWhiteSpace(FiltroEquipo))
             {
+                var filtro = FiltroEquipo.ToLower();
                 query = query.Where(p => 
-                    p.NombreLocal.Contains(FiltroEquipo, StringComparison.OrdinalIgnoreCase) || 
-                    p.NombreVisitante.Contains(FiltroEquipo, StringComparison.OrdinalIgnoreCase));
+                    p.NombreLocal.ToLower().Contains(filtro) || 
+                    p.NombreVisitante.ToLower().Contains(filtro));
             }
 
             // Filtrar solo finalizados
@@ -288,6 +287,9 @@ public class RegistroPartidosViewModel : BaseViewModel
                 // Either team can be null when its Id is not among this season's teams.
                 var local = equipos.FirstOrDefault(e => e.Id == p.IdEquipoLocal);
                 var visitante = equipos.FirstOrDefault(e => e.Id == p.IdEquipoVisitante);
+                // The own team of the match's season; null when that season has none, and
+                // PartidoFiltrado then receives null.
+                var equipoPropio = equipos.FirstOrDefault(e => e.EsEquipoPropio && e.TemporadaId == p.TemporadaId);
                 return new PartidoFiltrado(p, local, visitante, equipoPropio);
             }).ToList();
 
@@ -314,25 +316,25 @@ public class RegistroPartidosViewModel : BaseViewModel
         {
             using var context = new ClubDbContext();
 
-            var temporadaId = TemporadaSeleccionada?.Id > 0 ? TemporadaSeleccionada.Id : _temporada.Id;
+            var temporadaId = TemporadaSeleccionada?.Id ?? _temporada.Id;
             var partidos = await context.Partidos
                 .Include(p => p.Accesos)
-                .Where(p => p.TemporadaId == temporadaId)
+                .Where(p => temporadaId == 0 || p.TemporadaId == temporadaId)
                 .ToListAsync();
 
             // These setters do not notify. The UI learns of the new values only through the
             // dispatcher block below.
             TotalPartidos = partidos.Count;
             var equipos = await context.Equipos
-                .Where(e => e.TemporadaId == temporadaId)
+                .Where(e => temporadaId == 0 || e.TemporadaId == temporadaId)
                 .ToListAsync();
-            var equipoPropio = equipos.FirstOrDefault(e => e.EsEquipoPropio);
 
             // Counts only finished matches that the own team won, home or away. Draws, unfinished
             // matches and matches without the own team count as zero. With no own team the result
             // is 0.
             PartidosGanados = partidos.Count(p =>
             {
+                var equipoPropio = equipos.FirstOrDefault(e => e.EsEquipoPropio && e.TemporadaId == p.TemporadaId);
                 if (equipoPropio == null) return false;
                 if (p.Estado != EstadoPartido.Finalizado) return false;
 
@@ -436,6 +438,19 @@ public class RegistroPartidosViewModel : BaseViewModel
                     .FirstOrDefault(w => w.IsActive)
             };
             registroWindow.ShowDialog();
+        }
+    }
+
+    private void VerDetalle(object? obj)
+    {
+        if (obj is PartidoFiltrado partidoFiltrado && partidoFiltrado.Partido != null)
+        {
+            var detalleWindow = new DetallePartidoWindow(partidoFiltrado.Partido.Id)
+            {
+                Owner = System.Windows.Application.Current.Windows.OfType<System.Windows.Window>()
+                    .FirstOrDefault(w => w.IsActive)
+            };
+            detalleWindow.ShowDialog();
         }
     }
 

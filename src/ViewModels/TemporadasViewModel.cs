@@ -582,21 +582,4 @@ namespace ClubManager.ViewModels
             await context.SaveChangesAsync();
         }
     }
-
-    /// <summary>
-    /// Figures for comparing the selected season with the previous one. The member and revenue
-    /// totals come from the cards; the renewed, new and left counts come from member IDs.
-    /// </summary>
-    public class ComparativaData
-    {
-        public string NombreActual { get; set; } = "";
-        public string NombreAnterior { get; set; } = "";
-        public int SociosActual { get; set; }
-        public int SociosAnterior { get; set; }
-        public decimal IngresosActual { get; set; }
-        public decimal IngresosAnterior { get; set; }
-        public int SociosRenovados { get; set; }
-        public int SociosNuevos { get; set; }
-        public int SociosBaja { get; set; }
-    }
 }
