@@ -169,10 +169,7 @@ namespace ClubManager
 
         private async Task AbrirVentanaPrincipalAsync()
         {
-            Temporada? temporada;
-            using (var ctx = new ClubDbContext())
-                temporada = ctx.Temporadas.FirstOrDefault(t => t.EsActiva)
-                            ?? ctx.Temporadas.OrderByDescending(t => t.FechaInicio).FirstOrDefault();
+            var temporada = MainViewModel.CargarTemporadaActiva();
             if (temporada == null)
             {
                 MessageBox.Show("No hay ninguna temporada.", "ClubManager", MessageBoxButton.OK, MessageBoxImage.Error);

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using ClubManager.Commands;
+using ClubManager.Data;
 using ClubManager.Models;
 using ClubManager.Views;
 
@@ -26,14 +27,29 @@ namespace ClubManager.ViewModels
         private SeccionMenu? _seccionSeleccionada;
         private object? _currentView;
 
+        private Temporada _temporada;
+
         public MainViewModel(Temporada temporada)
         {
-            Temporada = temporada;
+            _temporada = temporada;
             LogoutCommand = new RelayCommand(CerrarSesion);
             CargarSecciones();
+            AsistenteTemporadaViewModel.TemporadaCreada += RecargarTemporada;
         }
 
-        public Temporada Temporada { get; }
+        public Temporada Temporada
+        {
+            get => _temporada;
+            private set => SetProperty(ref _temporada, value);
+        }
+
+        /// <summary>The active season, else the latest one by start date.</summary>
+        public static Temporada? CargarTemporadaActiva()
+        {
+            using var ctx = new ClubDbContext();
+            return ctx.Temporadas.FirstOrDefault(t => t.EsActiva)
+                   ?? ctx.Temporadas.OrderByDescending(t => t.FechaInicio).FirstOrDefault();
+        }
 
         public string UsuarioNombre => UserSession.Instance.CurrentUser?.NombreCompleto ?? "";
 
@@ -65,6 +81,18 @@ namespace ClubManager.ViewModels
 
         /// <summary>Raised after logout, so the start shows the login again.</summary>
         public event Action? SesionCerrada;
+
+        /// <summary>
+        /// A season was created or made active: the sections are created again for it.
+        /// </summary>
+        private void RecargarTemporada()
+        {
+            var activa = CargarTemporadaActiva();
+            if (activa == null) return;
+            Temporada = activa;
+            Secciones.Clear();
+            CargarSecciones();
+        }
 
         private void CargarSecciones()
         {
@@ -100,6 +128,7 @@ namespace ClubManager.ViewModels
 
         private void CerrarSesion()
         {
+            AsistenteTemporadaViewModel.TemporadaCreada -= RecargarTemporada;
             CurrentView = null;
             UserSession.Instance.Logout();
             SesionCerrada?.Invoke();
