@@ -11,7 +11,6 @@ using ClubManager.Helpers;
 using ClubManager.Models;
 using ClubManager.Services;
 using ClubManager.Views;
-using ClubManager.Data.UnitOfWork;
 using Microsoft.EntityFrameworkCore;
 
 namespace ClubManager.ViewModels
@@ -387,7 +386,6 @@ namespace ClubManager.ViewModels
 
             await HistorialService.LogAsync($"Eliminados {selected.Count} abonados generales en lote", "AbonadosGenerales");
             LoadDataAsync();
-            LoadDataAsync();
             MessageBox.Show($"{selected.Count} eliminados.", "Éxito", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
@@ -669,6 +667,7 @@ namespace ClubManager.ViewModels
 
             string subtitulo = null;
             if (filtros.Any()) subtitulo = string.Join(", ", filtros);
+            await _listPrintService.ImprimirListadoAbonadosGeneralesAsync(AbonadosGeneralesFiltered, subtitulo ?? "");
         }
 
         private async void PrintCard(AbonadoGeneralSelectableViewModel abonadoVm)

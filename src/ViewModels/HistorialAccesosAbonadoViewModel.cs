@@ -37,7 +37,7 @@ public class HistorialAccesosAbonadoViewModel : BaseViewModel
     public string TipoAbono { get => _tipoAbono; set => SetProperty(ref _tipoAbono, value); }
     public int TotalPartidosAsistidos { get => _totalPartidosAsistidos; set => SetProperty(ref _totalPartidosAsistidos, value); }
     public int TotalPartidosTemporada { get => _totalPartidosTemporada; set => SetProperty(ref _totalPartidosTemporada, value); }
-    public double PorcentajeAsistencia { get => _porcentajeAsistencia; set => SetProperty(ref _porcentajeAsistencia, value); }
+    public double PorcentajeAsistencia { get => _porcentajeAsistencia; set { if (SetProperty(ref _porcentajeAsistencia, value)) OnPropertyChanged(nameof(PorcentajeTexto)); } }
     public int PartidosLocales { get => _partidosLocales; set => SetProperty(ref _partidosLocales, value); }
     public int PartidosVisitantes { get => _partidosVisitantes; set => SetProperty(ref _partidosVisitantes, value); }
     
@@ -79,8 +79,7 @@ public class HistorialAccesosAbonadoViewModel : BaseViewModel
     public DateTime FechaActualizacion { get => _fechaActualizacion; set => SetProperty(ref _fechaActualizacion, value); }
 
     /// <summary>
-    /// This property raises no change notification of its own, so it does not update when
-    /// PorcentajeAsistencia changes.
+    /// Notified by the PorcentajeAsistencia setter.
     /// </summary>
     public string PorcentajeTexto => $"{PorcentajeAsistencia:F1}%";
 

@@ -105,6 +105,7 @@ namespace ClubManager.ViewModels
             Agregar("Bienvenida", true, () => new WelcomeViewModel { TemporadaActual = Temporada.Nombre });
             Agregar("Panel", permisos?.CanAccessDashboard == true, () => new DashboardView(Temporada));
             Agregar("Temporadas", permisos?.CanAccessTemporadas == true, () => new TemporadasViewModel(Temporada));
+            Agregar("Abonados generales", permisos?.CanAccessAbonadosGenerales == true, () => new AbonadosGeneralesViewModel(Temporada));
             Agregar("Partidos", permisos?.CanAccessPartidos == true, () => new PartidosViewModel(Temporada));
             Agregar("Registro de partidos", permisos?.CanAccessControlAcceso == true, () => new RegistroPartidosViewModel(Temporada));
             Agregar("Equipos", permisos?.CanAccessEquipos == true, () => new EquiposViewModel(Temporada));
