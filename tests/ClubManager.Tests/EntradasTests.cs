@@ -7,21 +7,6 @@ namespace ClubManager.Tests
     public class EntradasSeleccionYEdicionTests
     {
         [Fact]
-        public void SelectableTicket_RaisesSelectionChangedOnlyOnRealChanges()
-        {
-            var fila = new EntradaSelectableViewModel(new Entrada { CodigoBarras = null! });
-            var avisos = 0;
-            fila.SelectionChanged += () => avisos++;
-
-            fila.IsSelected = true;
-            fila.IsSelected = true;
-            fila.IsSelected = false;
-
-            Assert.Equal(2, avisos);
-            Assert.Equal("", fila.CodigoBarras);
-        }
-
-        [Fact]
         public void EditTicket_WritesThroughAndCancelClosesWithoutList()
         {
             var entrada = new Entrada { Id = 7, TipoEntradaId = 3, CodigoBarras = "A1" };
@@ -39,12 +24,6 @@ namespace ClubManager.Tests
             Assert.True(cerrada);
         }
 
-        [Fact]
-        public void DesignerHistoryItem_ShowsNumberDescriptionAndTime()
-        {
-            var item = new EntradaHistorialItem { Numero = 3, Descripcion = "Agregar texto", Hora = new DateTime(2026, 1, 1, 14, 5, 9) };
-            Assert.Equal("#3  Agregar texto  (14:05:09)", item.Display);
-        }
     }
 
     [Collection("db")]

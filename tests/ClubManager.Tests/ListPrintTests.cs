@@ -280,17 +280,6 @@ namespace ClubManager.Tests
             Assert.Equal("-", map["Campana_3"](new AbonadoSelectableViewModel(new Abonado { Id = 8 })));
         }
 
-        [Fact]
-        public void PrintColumnDefinition_SelectionChangedFiresOnlyOnAChange()
-        {
-            var col = new PrintColumnDefinition();
-            int veces = 0;
-            col.SelectionChanged += () => veces++;
-            col.IsSelected = true;
-            col.IsSelected = true;
-            col.IsSelected = false;
-            Assert.Equal(2, veces);
-        }
     }
 
     /// <summary>

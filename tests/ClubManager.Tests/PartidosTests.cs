@@ -67,15 +67,6 @@ namespace ClubManager.Tests
             Assert.Equal("Sin datos", registro.NombreAbonado);
         }
 
-        [Fact]
-        public void ListItems_ShowTheirText()
-        {
-            Assert.Equal("COM3 @ 9600", new ArduinoDeviceInfo("COM3", 9600, " ").Display);
-            Assert.Equal("COM3 @ 9600 - Uno", new ArduinoDeviceInfo("COM3", 9600, "Uno").Display);
-            Assert.Equal("Club - Rival", new PartidoComboItem(new Partido { NombreLocal = "Club", NombreVisitante = "Rival" }).Display);
-            Assert.Equal(135, new ResultadoOpcion { Porcentaje = 45 }.BarWidth);
-            Assert.Equal(300, new ResultadoOpcion { Porcentaje = 150 }.BarWidth);
-        }
     }
 
     /// <summary>

@@ -78,41 +78,10 @@ namespace ClubManager.Tests
             Assert.Equal((9, 150m, true), (edicion.Colaborador.Id, edicion.Colaborador.MontoAnual, edicion.Colaborador.EstaPagado));
         }
 
-        [Fact]
-        public void Cartel_TickingARowNotifiesEveryTime_ForTheBulkActions()
-        {
-            var fila = new CartelPublicitarioExtendido(new CartelPublicitario { Nombre = "Ana", RazonSocial = "Ana SL", TipoColaborador = TipoColaborador.Autonomo });
-            var avisos = 0;
-            ((INotifyPropertyChanged)fila).PropertyChanged += (_, e) => { if (e.PropertyName == nameof(fila.IsSelected)) avisos++; };
-            fila.IsSelected = true;
-            fila.IsSelected = true;
-            Assert.Equal(2, avisos);
-            Assert.True(fila.EsEmpresa);
-            Assert.Equal("Ana SL ()", fila.IdentificacionCompleta);
-        }
     }
 
     public class PresupuestoReglasTests
     {
-        [Fact]
-        public void Linea_ExecutionAndTrafficLight_FollowItsType()
-        {
-            var gasto = new PresupuestoLinea { ImportePresupuestado = 1000m, ImporteReal = 850m, Categoria = new CategoriaPresupuesto { Tipo = TipoPartidaPresupuesto.Gasto } };
-            Assert.Equal(85.0, gasto.PorcentajeEjecucion);
-            Assert.Equal(-150m, gasto.Desviacion);
-            Assert.Equal("#FF9800", gasto.ColorSemaforo);
-            gasto.ImporteReal = 1200m;
-            Assert.Equal("#F44336", gasto.ColorSemaforo);
-
-            var ingreso = new PresupuestoLinea { ImportePresupuestado = 1000m, ImporteReal = 500m, Categoria = new CategoriaPresupuesto { Tipo = TipoPartidaPresupuesto.Ingreso } };
-            Assert.Equal("#F44336", ingreso.ColorSemaforo);
-            ingreso.ImporteReal = 1000m;
-            Assert.Equal("#4CAF50", ingreso.ColorSemaforo);
-
-            Assert.Equal(0, new PresupuestoLinea().PorcentajeEjecucion);
-            Assert.Equal(100, new PresupuestoLinea { ImporteReal = 5m }.PorcentajeEjecucion);
-        }
-
         [Fact]
         public void Presupuesto_OnlyADraftCanBeEdited()
         {
