@@ -363,7 +363,7 @@ namespace ClubManager.Services
             return string.IsNullOrWhiteSpace(texto) ? c.TextoSiVacio : texto;
         }
 
-        private static TextBlock CrearTexto(string texto, string fuente, double tamaño, Color color, bool negrita,
+        internal static TextBlock CrearTexto(string texto, string fuente, double tamaño, Color color, bool negrita,
             bool cursiva, bool subrayado, TextAlignment alineacion, bool ajustar, ElementoTarjeta e)
         {
             var tb = new TextBlock
@@ -383,7 +383,7 @@ namespace ClubManager.Services
             return tb;
         }
 
-        private static FrameworkElement? CrearImagen(ElementoImagen e)
+        internal static FrameworkElement? CrearImagen(ElementoImagen e)
         {
             var origen = !string.IsNullOrEmpty(e.DataUri) ? e.DataUri : e.RutaImagen;
             if (string.IsNullOrEmpty(origen)) return null;
@@ -428,7 +428,7 @@ namespace ClubManager.Services
             catch (Exception) { return null; }
         }
 
-        private static FrameworkElement CrearCodigoBarras(ElementoCodigoBarras e, string valor)
+        internal static FrameworkElement CrearCodigoBarras(ElementoCodigoBarras e, string valor)
         {
             var panel = new StackPanel
             {

@@ -152,12 +152,12 @@ namespace ClubManager.Views
             {
                 FrameworkElement? visual = el switch
                 {
-                    ElementoTexto t => CrearTexto(t.Texto, t.FontFamily, t.FontSize, t.Color, t.IsBold, t.IsItalic,
+                    ElementoTexto t => CardPrintService.CrearTexto(t.Texto, t.FontFamily, t.FontSize, t.Color, t.IsBold, t.IsItalic,
                         t.IsUnderline, t.TextAlignment, t.WordWrap, t),
-                    ElementoCampoDinamico c => CrearTexto(TextoCampo(c, datos), c.FontFamily, c.FontSize, c.Color,
+                    ElementoCampoDinamico c => CardPrintService.CrearTexto(TextoCampo(c, datos), c.FontFamily, c.FontSize, c.Color,
                         c.IsBold, c.IsItalic, c.IsUnderline, c.TextAlignment, false, c),
-                    ElementoCodigoBarras cb => CrearCodigoBarras(cb, ValorCodigoBarras(cb.CampoOrigen, entrada)),
-                    ElementoImagen im => CrearImagen(im),
+                    ElementoCodigoBarras cb => CardPrintService.CrearCodigoBarras(cb, ValorCodigoBarras(cb.CampoOrigen, entrada)),
+                    ElementoImagen im => CardPrintService.CrearImagen(im),
                     _ => null
                 };
                 if (visual == null) continue;
@@ -174,104 +174,6 @@ namespace ClubManager.Views
                 canvas.Children.Add(visual);
             }
             return canvas;
-        }
-
-        private static TextBlock CrearTexto(string texto, string fuente, double tamaño, Color color, bool negrita,
-            bool cursiva, bool subrayado, TextAlignment alineacion, bool ajustar, ElementoTarjeta e)
-        {
-            var tb = new TextBlock
-            {
-                Text = texto,
-                FontFamily = new FontFamily(fuente),
-                FontSize = tamaño,
-                Foreground = new SolidColorBrush(color),
-                FontWeight = negrita ? FontWeights.Bold : FontWeights.Normal,
-                FontStyle = cursiva ? FontStyles.Italic : FontStyles.Normal,
-                TextAlignment = alineacion,
-                TextWrapping = ajustar ? TextWrapping.Wrap : TextWrapping.NoWrap,
-                Width = e.Ancho,
-                Height = e.Alto
-            };
-            if (subrayado) tb.TextDecorations = TextDecorations.Underline;
-            return tb;
-        }
-
-        private static FrameworkElement? CrearImagen(ElementoImagen e)
-        {
-            if (string.IsNullOrEmpty(e.DataUri)) return null;
-            try
-            {
-                var bmp = new BitmapImage();
-                if (e.DataUri.StartsWith("data:image", StringComparison.OrdinalIgnoreCase))
-                {
-                    using var ms = new MemoryStream(Convert.FromBase64String(e.DataUri[(e.DataUri.IndexOf(',') + 1)..]));
-                    bmp.BeginInit();
-                    bmp.StreamSource = ms;
-                    bmp.CacheOption = BitmapCacheOption.OnLoad;
-                    bmp.EndInit();
-                }
-                else if (File.Exists(e.DataUri))
-                {
-                    bmp.BeginInit();
-                    bmp.UriSource = new Uri(e.DataUri, UriKind.Absolute);
-                    bmp.CacheOption = BitmapCacheOption.OnLoad;
-                    bmp.EndInit();
-                }
-                else return null;
-                bmp.Freeze();
-
-                var img = new Image
-                {
-                    Source = bmp, Width = e.Ancho, Height = e.Alto,
-                    Stretch = e.MantenerAspecto ? Stretch.Uniform : Stretch.Fill
-                };
-                if (e.Redondez > 0 || e.GrosorBorde > 0)
-                    return new Border
-                    {
-                        Width = e.Ancho, Height = e.Alto,
-                        CornerRadius = new CornerRadius(e.Redondez),
-                        BorderThickness = new Thickness(e.GrosorBorde),
-                        BorderBrush = e.GrosorBorde > 0 ? new SolidColorBrush(e.ColorBorde) : Brushes.Transparent,
-                        ClipToBounds = true,
-                        Child = img
-                    };
-                return img;
-            }
-            catch (Exception) { return null; }
-        }
-
-        private static FrameworkElement CrearCodigoBarras(ElementoCodigoBarras e, string valor)
-        {
-            var panel = new StackPanel
-            {
-                Width = e.Ancho, Height = e.Alto,
-                Background = new SolidColorBrush(e.ColorFondo),
-                ClipToBounds = true
-            };
-            var altoBarras = e.MostrarTexto ? e.Alto - 20 : e.Alto;
-            // Drawn at three times the screen resolution, for the printer.
-            var bmp = BarcodeGenerator.GenerateBarcode(valor, Math.Max(50, e.Ancho) * 3, Math.Max(20, altoBarras) * 3, e.TipoCodigo, false);
-            if (bmp != null)
-            {
-                var img = new Image
-                {
-                    Source = bmp, Stretch = Stretch.Uniform,
-                    Width = Math.Max(50, e.Ancho), Height = Math.Max(20, altoBarras),
-                    HorizontalAlignment = HorizontalAlignment.Center
-                };
-                RenderOptions.SetBitmapScalingMode(img, BitmapScalingMode.NearestNeighbor);
-                panel.Children.Add(img);
-            }
-            if (e.MostrarTexto)
-                panel.Children.Add(new TextBlock
-                {
-                    Text = valor,
-                    FontFamily = new FontFamily(e.FontFamily),
-                    FontSize = Math.Max(8, e.FontSize),
-                    Foreground = new SolidColorBrush(e.ColorTexto),
-                    HorizontalAlignment = HorizontalAlignment.Center
-                });
-            return panel;
         }
 
         private static string ValorCodigoBarras(string campo, Entrada entrada) => campo switch
