@@ -98,6 +98,7 @@ namespace ClubManager.ViewModels
         public System.Windows.Input.ICommand DeleteTemporadaCommand { get; }
         public System.Windows.Input.ICommand ActivarTemporadaCommand { get; }
         public System.Windows.Input.ICommand CompararCommand { get; }
+        public System.Windows.Input.ICommand ImportarCsvCommand { get; }
 
         /// <summary>
         /// temporadaActiva is read at once by the delete and activate guards, so it must not be
@@ -114,6 +115,7 @@ namespace ClubManager.ViewModels
             DeleteTemporadaCommand = new RelayCommand(() => DeleteTemporada(), () => CanDelete);
             ActivarTemporadaCommand = new RelayCommand(() => ActivarTemporada(), () => CanActivate);
             CompararCommand = new RelayCommand(() => CompararConAnterior(), () => CanCompare);
+            ImportarCsvCommand = new RelayCommand(() => ImportarCsv(), () => CanEdit);
 
             LoadTemporadas();
         }
@@ -238,6 +240,16 @@ namespace ClubManager.ViewModels
             {
                 LoadTemporadas();
             }
+        }
+
+        /// <summary>
+        /// Imports members from a CSV file into the selected season; its card's counts are reloaded.
+        /// </summary>
+        private void ImportarCsv()
+        {
+            if (SelectedCard == null) return;
+            new Views.CsvImportWindow(SelectedCard.Temporada) { Owner = System.Windows.Application.Current.MainWindow }.ShowDialog();
+            LoadTemporadas();
         }
 
         /// <summary>
