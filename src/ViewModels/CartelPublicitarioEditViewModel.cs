@@ -36,8 +36,6 @@ namespace ClubManager.ViewModels
                 CopiarDatos(colaborador, Colaborador);
                 Colaborador.Id = colaborador.Id;
                 Colaborador.EstaPagado = colaborador.EstaPagado;
-                Colaborador.FechaPago = colaborador.FechaPago;
-                Colaborador.FechaCreacion = colaborador.FechaCreacion;
             }
             WindowTitle = _esNuevo ? "Nuevo Colaborador" : $"Editar Colaborador - {Colaborador.Nombre}";
             GuardarCommand = new RelayCommand(async () => await GuardarAsync(), () => !string.IsNullOrWhiteSpace(Colaborador.Nombre));
