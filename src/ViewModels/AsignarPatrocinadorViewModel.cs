@@ -7,6 +7,7 @@ using ClubManager.Commands;
 using ClubManager.Data;
 using ClubManager.Models;
 using ClubManager.Services;
+using ClubManager.Views;
 using Microsoft.EntityFrameworkCore;
 
 namespace ClubManager.ViewModels;
@@ -21,6 +22,7 @@ public class AsignarPatrocinadorViewModel : BaseViewModel
     private readonly LonaCampo _lonaCampo;
 
     private ObservableCollection<Patrocinador> _patrocinadoresDisponibles;
+    private List<Patrocinador> _todosDisponibles = new();
     private ObservableCollection<LonaPatrocinador> _patrocinadoresAsignados;
     private Patrocinador _selectedPatrocinadorDisponible;
     private LonaPatrocinador _selectedPatrocinadorAsignado;
@@ -220,16 +222,30 @@ public class AsignarPatrocinadorViewModel : BaseViewModel
     }
 
     /// <summary>
-    /// Only shows an informational message; no data is changed.
+    /// The dialog edits the selected row itself; the reload afterwards replaces it with the stored
+    /// row, so a cancelled edit leaves nothing behind.
     /// </summary>
-    private void EditarAsignacion()
+    private async void EditarAsignacion()
     {
         if (SelectedPatrocinadorAsignado == null) return;
 
         try
         {
-            MessageBox.Show($"Editar asignación de '{SelectedPatrocinadorAsignado.Patrocinador?.Nombre}' - Próximamente", 
-                "Información", MessageBoxButton.OK, MessageBoxImage.Information);
+            var asignacion = SelectedPatrocinadorAsignado;
+            if (new EditarAsignacionWindow(asignacion).ShowDialog() == true)
+            {
+                using var context = new ClubDbContext();
+                var fila = await context.LonasPatrocinador.FindAsync(asignacion.Id);
+                if (fila != null)
+                {
+                    context.Entry(fila).CurrentValues.SetValues(asignacion);
+                    await context.SaveChangesAsync();
+                    await HistorialService.LogAsync(
+                        $"Asignación de {asignacion.Patrocinador?.Nombre} en lona {_lonaCampo.Nombre} editada",
+                        "Lonas", "LonaPatrocinador", asignacion.Id);
+                }
+            }
+            LoadData();
         }
         catch (Exception ex)
         {
@@ -260,6 +276,7 @@ public class AsignarPatrocinadorViewModel : BaseViewModel
 
             // Clear and refill the existing collections instead of replacing them, so bindings to
             // the same instances see the change.
+            _todosDisponibles = patrocinadoresDisponibles;
             PatrocinadoresDisponibles.Clear();
             foreach (var patrocinador in patrocinadoresDisponibles)
             {
@@ -293,6 +310,12 @@ public class AsignarPatrocinadorViewModel : BaseViewModel
     /// </summary>
     private void ApplySearchFilter()
     {
+        var busqueda = SearchText.ToLower();
+        PatrocinadoresDisponibles.Clear();
+        foreach (var patrocinador in _todosDisponibles.Where(p => p.Nombre.ToLower().Contains(busqueda)))
+        {
+            PatrocinadoresDisponibles.Add(patrocinador);
+        }
     }
 
     #endregion
