@@ -657,8 +657,45 @@ namespace ClubManager.ViewModels
 
         private void Export()
         {
-            MessageBox.Show("Funcionalidad de exportación próximamente disponible.",
-                         "Información", MessageBoxButton.OK, MessageBoxImage.Information);
+            try
+            {
+                var saveFileDialog = new SaveFileDialog
+                {
+                    Filter = "Archivo CSV (*.csv)|*.csv|Todos los archivos (*.*)|*.*",
+                    DefaultExt = "csv",
+                    FileName = $"CartelPublicitario_{DateTime.UtcNow:yyyyMMdd_HHmm}.csv"
+                };
+
+                if (saveFileDialog.ShowDialog() == true)
+                {
+                    ExportarCsv(saveFileDialog.FileName);
+                    MessageBox.Show("Colaboradores exportados correctamente.", "Exportación Completa",
+                                 MessageBoxButton.OK, MessageBoxImage.Information);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"Error al exportar: {ex.Message}", "Error",
+                             MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>
+        /// Writes the filtered list, one row per collaborator, separated by ';' with invariant
+        /// numbers, as the budget export does.
+        /// </summary>
+        private void ExportarCsv(string filePath)
+        {
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
+            var csvContent = new System.Text.StringBuilder();
+            csvContent.AppendLine("Nombre;Tipo;DNI_CIF;Contacto;Email;Telefono;ImporteAnual;Estado;Pago");
+            foreach (var c in ColaboradoresFiltered)
+            {
+                csvContent.AppendLine(string.Format(culture, "{0};{1};{2};{3};{4};{5};{6:F2};{7};{8}",
+                    c.NombreCompleto, c.TipoTexto, c.DNI_CIF, c.PersonaContacto, c.Email, c.Telefono,
+                    c.MontoAnual, c.EstadoTexto, c.PagoTexto));
+            }
+            System.IO.File.WriteAllText(filePath, csvContent.ToString(), System.Text.Encoding.UTF8);
         }
 
         private async void ActivateSelectedAsync()

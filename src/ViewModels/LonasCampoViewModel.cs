@@ -358,8 +358,45 @@ namespace ClubManager.ViewModels
 
         private void ExportData()
         {
-            System.Windows.MessageBox.Show("Funcionalidad de exportación - Próximamente", "Información",
-                           System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+            try
+            {
+                var saveFileDialog = new Microsoft.Win32.SaveFileDialog
+                {
+                    Filter = "Archivo CSV (*.csv)|*.csv|Todos los archivos (*.*)|*.*",
+                    DefaultExt = "csv",
+                    FileName = $"LonasCampo_{DateTime.UtcNow:yyyyMMdd_HHmm}.csv"
+                };
+
+                if (saveFileDialog.ShowDialog() == true)
+                {
+                    ExportarCsv(saveFileDialog.FileName);
+                    System.Windows.MessageBox.Show("Lonas exportadas correctamente.", "Exportación Completa",
+                                   System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+                }
+            }
+            catch (Exception ex)
+            {
+                System.Windows.MessageBox.Show($"Error al exportar: {ex.Message}", "Error",
+                               System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>
+        /// Writes the filtered list, one row per banner, separated by ';' with invariant numbers,
+        /// as the budget export does.
+        /// </summary>
+        private void ExportarCsv(string filePath)
+        {
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
+            var csvContent = new System.Text.StringBuilder();
+            csvContent.AppendLine("Nombre;Ubicacion;Ancho;Alto;PrecioPorMes;Patrocinador;Estado;Pago;Activa;Contacto;Email;Telefono");
+            foreach (var l in LonasFiltered)
+            {
+                csvContent.AppendLine(string.Format(culture, "{0};{1};{2};{3};{4:F2};{5};{6};{7};{8};{9};{10};{11}",
+                    l.Nombre, l.UbicacionTexto, l.LonaCampo.Ancho, l.LonaCampo.Alto, l.PrecioPorMes, l.PatrocinadorActual,
+                    l.EstadoTexto, l.PagoTexto, l.ActivoTexto, l.PersonaContacto, l.Email, l.Telefono));
+            }
+            System.IO.File.WriteAllText(filePath, csvContent.ToString(), System.Text.Encoding.UTF8);
         }
 
         private async void PrintCurrentList()

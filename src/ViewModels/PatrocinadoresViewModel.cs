@@ -280,20 +280,55 @@ namespace ClubManager.ViewModels
             }
         }
 
-        private void ViewLonas(PatrocinadorExtendido patrocinador)
+        private async void ViewLonas(PatrocinadorExtendido patrocinador)
         {
             if (patrocinador == null) return;
 
-            MessageBox.Show($"Ver lonas del patrocinador '{patrocinador.Nombre}' - Funcionalidad próximamente", 
-                          "Información", MessageBoxButton.OK, MessageBoxImage.Information);
+            try
+            {
+                using var context = new ClubDbContext();
+                var lonas = await context.LonasPatrocinador
+                    .Where(lp => lp.PatrocinadorId == patrocinador.Id && lp.LonaCampo!.TemporadaId == _temporada.Id)
+                    .OrderBy(lp => lp.FechaInicio)
+                    .Select(lp => new
+                    {
+                        Lona = lp.LonaCampo!.Nombre, Inicio = lp.FechaInicio.ToString("dd/MM/yyyy"), Fin = lp.FechaFin.ToString("dd/MM/yyyy"),
+                        ImporteMensual = lp.MontoMensual, Pagada = lp.EstaPagado, Activa = lp.Activa
+                    })
+                    .ToListAsync();
+                new PatrocinadorListaWindow($"Lonas de {patrocinador.Nombre}", lonas).ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"Error al cargar lonas: {ex.Message}", "Error", 
+                              MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
-        private void ViewCarteles(PatrocinadorExtendido patrocinador)
+        private async void ViewCarteles(PatrocinadorExtendido patrocinador)
         {
             if (patrocinador == null) return;
 
-            MessageBox.Show($"Ver carteles del patrocinador '{patrocinador.Nombre}' - Funcionalidad próximamente", 
-                          "Información", MessageBoxButton.OK, MessageBoxImage.Information);
+            try
+            {
+                using var context = new ClubDbContext();
+                var carteles = await context.CartelesPatrocinador
+                    .Where(cp => cp.PatrocinadorId == patrocinador.Id && cp.TemporadaId == _temporada.Id)
+                    .OrderBy(cp => cp.CartelPartido.FechaPartido)
+                    .Select(cp => new
+                    {
+                        Partido = cp.CartelPartido.EquipoLocal + " - " + cp.CartelPartido.EquipoVisitante,
+                        Fecha = cp.CartelPartido.FechaPartido.ToString("dd/MM/yyyy"), Posicion = cp.Posicion, Orden = cp.Orden,
+                        Coste = cp.CostoAparicion, Pagado = cp.EstaPagado, Activo = cp.Activo
+                    })
+                    .ToListAsync();
+                new PatrocinadorListaWindow($"Carteles de {patrocinador.Nombre}", carteles).ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"Error al cargar carteles: {ex.Message}", "Error", 
+                              MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void ClearFilters()
@@ -307,8 +342,45 @@ namespace ClubManager.ViewModels
 
         private void ExportData()
         {
-            MessageBox.Show("Funcionalidad de exportación - Próximamente", 
-                          "Información", MessageBoxButton.OK, MessageBoxImage.Information);
+            try
+            {
+                var saveFileDialog = new Microsoft.Win32.SaveFileDialog
+                {
+                    Filter = "Archivo CSV (*.csv)|*.csv|Todos los archivos (*.*)|*.*",
+                    DefaultExt = "csv",
+                    FileName = $"Patrocinadores_{DateTime.UtcNow:yyyyMMdd_HHmm}.csv"
+                };
+
+                if (saveFileDialog.ShowDialog() == true)
+                {
+                    ExportarCsv(saveFileDialog.FileName);
+                    MessageBox.Show("Patrocinadores exportados correctamente.", "Exportación Completa",
+                                  MessageBoxButton.OK, MessageBoxImage.Information);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"Error al exportar: {ex.Message}", "Error",
+                              MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>
+        /// Writes the filtered list, one row per sponsor, separated by ';' with invariant numbers,
+        /// as the budget export does.
+        /// </summary>
+        private void ExportarCsv(string filePath)
+        {
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
+            var csvContent = new System.Text.StringBuilder();
+            csvContent.AppendLine("Nombre;Tipo;Contacto;Email;Telefono;Importe;Inicio;Fin;Pago;Estado;Lonas;Carteles");
+            foreach (var p in PatrocinadoresFiltered)
+            {
+                csvContent.AppendLine(string.Format(culture, "{0};{1};{2};{3};{4};{5:F2};{6:dd/MM/yyyy};{7:dd/MM/yyyy};{8};{9};{10};{11}",
+                    p.Nombre, p.TipoTexto, p.PersonaContacto, p.Email, p.Telefono, p.MontoPatrocinio,
+                    p.FechaInicio, p.FechaFin, p.PagoTexto, p.EstadoTexto, p.TotalLonas, p.TotalCarteles));
+            }
+            System.IO.File.WriteAllText(filePath, csvContent.ToString(), System.Text.Encoding.UTF8);
         }
 
         private async void PrintCurrentList()

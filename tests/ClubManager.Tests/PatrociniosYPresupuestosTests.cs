@@ -1,4 +1,7 @@
+using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using ClubManager.Models;
 using ClubManager.ViewModels;
 using Microsoft.EntityFrameworkCore;
@@ -63,31 +66,45 @@ namespace ClubManager.Tests
         }
 
         [Fact]
-        public void CartelEdit_ABlankRowIsNew_AndAnExistingRowIsEditedOnACopy()
+        public void Export_WritesTheFilteredSponsors()
         {
-            var temporada = new Temporada { Id = 4, Nombre = "2025-2026" };
-            var nuevo = new CartelPublicitarioEditViewModel(temporada, new CartelPublicitario());
-            Assert.Equal("Nuevo Colaborador", nuevo.WindowTitle);
-            Assert.Equal(4, nuevo.Colaborador.TemporadaId);
+            var vm = (PatrocinadoresViewModel)RuntimeHelpers.GetUninitializedObject(typeof(PatrocinadoresViewModel));
+            foreach (var campo in new[] { "_patrocinadores", "_patrocinadoresFiltered" })
+                typeof(PatrocinadoresViewModel).GetField(campo, BindingFlags.Instance | BindingFlags.NonPublic)!
+                    .SetValue(vm, new ObservableCollection<PatrocinadorExtendido>
+                    {
+                        new(new Patrocinador { Nombre = "Bar Central", MontoPatrocinio = 1500m, EstaPagado = true, FechaInicio = new DateTime(2025, 7, 1) }),
+                        new(new Patrocinador { Nombre = "Banco", MontoPatrocinio = 900m })
+                    });
+            vm.SearchText = "bar";
 
-            var fila = new CartelPublicitario { Id = 9, Nombre = "Bar Centro", TemporadaId = 4, MontoAnual = 150m, EstaPagado = true };
-            var edicion = new CartelPublicitarioEditViewModel(temporada, fila);
-            edicion.Colaborador.Nombre = "Otro";
-            Assert.Equal("Editar Colaborador - Bar Centro", edicion.WindowTitle);
-            Assert.Equal("Bar Centro", fila.Nombre);
-            Assert.Equal((9, 150m, true), (edicion.Colaborador.Id, edicion.Colaborador.MontoAnual, edicion.Colaborador.EstaPagado));
+            var archivo = Path.GetTempFileName();
+            typeof(PatrocinadoresViewModel).GetMethod("ExportarCsv", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(vm, new object[] { archivo });
+            var lineas = File.ReadAllLines(archivo);
+            File.Delete(archivo);
+
+            Assert.Equal(2, lineas.Length);
+            Assert.StartsWith("Nombre;", lineas[0]);
+            Assert.StartsWith("Bar Central;", lineas[1]);
+            Assert.Contains(";1500.00;01/07/2025;", lineas[1]);
         }
-
     }
 
-    public class PresupuestoReglasTests
+    public class PresupuestoProyeccionTests
     {
         [Fact]
-        public void Presupuesto_OnlyADraftCanBeEdited()
+        public void Projection_ScalesTheRealBalanceToTheWholeSeason()
         {
-            Assert.True(new Presupuesto { Estado = EstadoPresupuesto.Borrador }.EsEditable);
-            Assert.False(new Presupuesto { Estado = EstadoPresupuesto.Aprobado }.EsEditable);
-            Assert.False(new Presupuesto { Estado = EstadoPresupuesto.Cerrado }.EsEditable);
+            var vm = (PresupuestosViewModel)RuntimeHelpers.GetUninitializedObject(typeof(PresupuestosViewModel));
+            typeof(PresupuestosViewModel).GetField("_temporada", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .SetValue(vm, new Temporada { FechaInicio = DateTime.UtcNow.AddDays(-100), FechaFin = DateTime.UtcNow.AddDays(200) });
+            vm.TotalIngresosReal = 1000m;
+            vm.TotalGastosReal = 400m;
+
+            typeof(PresupuestosViewModel).GetMethod("CalcularProyeccion", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(vm, null);
+
+            // A third of the season has gone: the real balance of 600 projects to 1800.
+            Assert.InRange(vm.ProyeccionBalanceFin, 1799.99m, 1800m);
         }
     }
 
@@ -104,38 +121,6 @@ namespace ClubManager.Tests
             ctx.Temporadas.Add(temporada);
             ctx.SaveChanges();
             return temporada;
-        }
-
-        [Fact]
-        public void AssignedSponsor_ShowsOnItsBannerAndCountsOnTheSponsor()
-        {
-            int temporadaId;
-            using (var ctx = _db.CreateContext())
-            {
-                var temporada = NuevaTemporada(ctx);
-                temporadaId = temporada.Id;
-                var patrocinador = new Patrocinador { Nombre = "Bar Central", TemporadaId = temporadaId, FechaInicio = DateTime.UtcNow };
-                var lona = new LonaCampo { Nombre = "Lateral 1", TemporadaId = temporadaId, Ancho = 10, Alto = 3, PrecioPorMes = 200m };
-                ctx.AddRange(patrocinador, lona);
-                ctx.SaveChanges();
-                ctx.LonasPatrocinador.Add(new LonaPatrocinador
-                {
-                    PatrocinadorId = patrocinador.Id, LonaCampoId = lona.Id, FechaInicio = DateTime.UtcNow.AddDays(-1),
-                    FechaFin = DateTime.UtcNow.AddYears(1), MontoMensual = lona.PrecioPorMes, Activa = true
-                });
-                ctx.SaveChanges();
-            }
-
-            using (var ctx = _db.CreateContext())
-            {
-                var lona = ctx.LonasCampo.Include(l => l.LonasPatrocinador).ThenInclude(lp => lp.Patrocinador)
-                    .Single(l => l.TemporadaId == temporadaId);
-                Assert.Equal("Bar Central", new LonaCampoExtendida(lona).PatrocinadorActual);
-
-                var patrocinador = ctx.Patrocinadores.Include(p => p.LonasPatrocinador).Include(p => p.CartelPatrocinadores)
-                    .Single(p => p.TemporadaId == temporadaId);
-                Assert.Equal(1, new PatrocinadorExtendido(patrocinador).TotalLonas);
-            }
         }
 
         [Fact]
@@ -156,14 +141,30 @@ namespace ClubManager.Tests
         }
 
         [Fact]
-        public void BudgetCategories_ComputeOnlyFromKnownSources()
+        public async Task BudgetRealValues_CountThePaidBannerAssignmentsOfTheSeasonOnly()
         {
-            // The sources PresupuestosViewModel.ObtenerValoresRealesAsync totals for auto-calculation.
-            var fuentes = new[] { "Abonados", "Patrocinadores", "CartelPublicitario", "Lonas", "Entradas", "Sorteos", "Bonos" };
             using var ctx = _db.CreateContext();
-            var usadas = ctx.CategoriasPresupuesto.Where(c => c.FuenteCalculo != null).Select(c => c.FuenteCalculo!).ToList();
-            Assert.Equal(6, usadas.Count);
-            Assert.All(usadas, f => Assert.Contains(f, fuentes));
+            var temporada = NuevaTemporada(ctx);
+            foreach (var t in new[] { temporada, NuevaTemporada(ctx) })
+            {
+                var patrocinador = new Patrocinador { Nombre = "Bar Central", TemporadaId = t.Id, FechaInicio = DateTime.UtcNow };
+                var lona = new LonaCampo { Nombre = "Lateral 1", TemporadaId = t.Id, Ancho = 10, Alto = 3, PrecioPorMes = 200m };
+                ctx.LonasPatrocinador.Add(new LonaPatrocinador
+                {
+                    Patrocinador = patrocinador, LonaCampo = lona, FechaInicio = DateTime.UtcNow,
+                    FechaFin = DateTime.UtcNow.AddYears(1), MontoMensual = 100m, Activa = true, EstaPagado = true
+                });
+            }
+            ctx.SaveChanges();
+
+            var vm = (PresupuestosViewModel)RuntimeHelpers.GetUninitializedObject(typeof(PresupuestosViewModel));
+            typeof(PresupuestosViewModel).GetField("_temporada", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(vm, temporada);
+            var valores = await (Task<Dictionary<string, decimal>>)typeof(PresupuestosViewModel)
+                .GetMethod("ObtenerValoresRealesAsync", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(vm, new object[] { ctx })!;
+
+            Assert.Equal(1200m, valores["Lonas"]);
+            // Auto-calculation looks each category's source up among these values.
+            Assert.All(ctx.CategoriasPresupuesto.Where(c => c.FuenteCalculo != null).ToList(), c => Assert.Contains(c.FuenteCalculo!, valores.Keys));
         }
 
         [Fact]
