@@ -67,7 +67,7 @@ public class BonosGenerarViewModel : BaseViewModel
     public BonosGenerarViewModel(Temporada temporada)
     {
         _temporada = temporada;
-        GenerarCommand = new RelayCommand(Generar);
+        GenerarCommand = new RelayCommand(Generar, () => !Generando);
         CancelarCommand = new RelayCommand(Cancelar);
         _ = CargarTiposAsync();
     }

@@ -107,8 +107,9 @@ public class TipoBonoEditViewModel : BaseViewModel
             entidad.Descripcion = string.IsNullOrWhiteSpace(Descripcion) ? null : Descripcion.Trim();
             entidad.Precio = Precio;
             entidad.MaxUsos = MaxUsos;
-            entidad.FechaValidezDesde = FechaValidezDesde;
-            entidad.FechaValidezHasta = FechaValidezHasta;
+            // The picked day is relabelled as UTC, as Npgsql needs for timestamp with time zone.
+            entidad.FechaValidezDesde = FechaValidezDesde.HasValue ? DateTime.SpecifyKind(FechaValidezDesde.Value, DateTimeKind.Utc) : null;
+            entidad.FechaValidezHasta = FechaValidezHasta.HasValue ? DateTime.SpecifyKind(FechaValidezHasta.Value, DateTimeKind.Utc) : null;
             entidad.Activo = Activo;
             entidad.Color = Color;
             entidad.Icono = Icono;

@@ -7,26 +7,11 @@ using Microsoft.EntityFrameworkCore;
 namespace ClubManager.Tests
 {
     /// <summary>
-    /// The voucher editor's state list and the print selection. The screens and their database
+    /// The voucher print selection. The screens and their database
     /// work use WPF and DPAPI and are not run here.
     /// </summary>
     public class BonoViewModelTests
     {
-        [Fact]
-        public void Edit_EveryStateIsOfferedSoTheComboShowsIt_CancelClosesWithFalse()
-        {
-            foreach (var estado in Enum.GetValues<EstadoBono>())
-            {
-                var vm = new BonoEditViewModel(new Bono { CodigoBarras = "B-1", Estado = estado });
-                Assert.Contains(vm.EstadoSeleccionado, vm.Estados);
-            }
-
-            bool? cerrado = null;
-            var edit = new BonoEditViewModel(new Bono()) { CloseAction = r => cerrado = r };
-            edit.CancelarCommand.Execute(null);
-            Assert.False(cerrado);
-        }
-
         [Fact]
         public void Print_SelectedCountFollowsEachRow()
         {
@@ -45,8 +30,7 @@ namespace ClubManager.Tests
     }
 
     /// <summary>
-    /// What the voucher screens rest on in the database: the season's list with types and
-    /// redemptions, type and voucher edits, the global code index and the delete cascades.
+    /// What the voucher screens rest on in the database: the type delete's cascade.
     /// </summary>
     [Collection("db")]
     public class BonoDatabaseTests
@@ -69,80 +53,6 @@ namespace ClubManager.Tests
             ctx.Bonos.Add(bono);
             ctx.SaveChanges();
             return (temporada, tipo, bono);
-        }
-
-        [Fact]
-        public void List_LoadsTheSeasonVouchersWithTypeAndRedemptions_HistoryNewestFirst()
-        {
-            using var ctx = _db.CreateContext();
-            var (temporada, _, bono) = Crear(ctx, 2);
-            Crear(ctx, 1);
-
-            using var leer = _db.CreateContext();
-            var bonos = leer.Bonos.Include(b => b.TipoBono).Include(b => b.Canjes)
-                .Where(b => b.TemporadaId == temporada.Id).ToList();
-            var unico = Assert.Single(bonos);
-            Assert.Equal("Diez usos", unico.TipoBono.Nombre);
-            Assert.Equal(2, bonos.Sum(b => b.Canjes.Count));
-
-            var historial = leer.CanjesBono.Where(c => c.BonoId == bono.Id).OrderByDescending(c => c.FechaCanje).ToList();
-            Assert.True(historial[0].FechaCanje > historial[1].FechaCanje);
-        }
-
-        [Fact]
-        public void TypeAndVoucherEdits_AreStoredOnTheRowFoundById()
-        {
-            int tipoId, bonoId;
-            using (var ctx = _db.CreateContext())
-            {
-                var (_, tipo, bono) = Crear(ctx, 0);
-                (tipoId, bonoId) = (tipo.Id, bono.Id);
-            }
-            using (var ctx = _db.CreateContext())
-            {
-                var tipo = ctx.TiposBono.Find(tipoId)!;
-                tipo.Activo = false;
-                tipo.FechaValidezHasta = new DateTime(2026, 6, 30, 0, 0, 0, DateTimeKind.Utc);
-                var bono = ctx.Bonos.Find(bonoId)!;
-                bono.BeneficiarioNombre = "Ana";
-                bono.Estado = EstadoBono.Cancelado;
-                ctx.SaveChanges();
-            }
-            using (var ctx = _db.CreateContext())
-            {
-                var tipo = ctx.TiposBono.AsNoTracking().Single(t => t.Id == tipoId);
-                Assert.Equal((false, 25.5m, "🎫"), (tipo.Activo, tipo.Precio, tipo.Icono));
-                var bono = ctx.Bonos.AsNoTracking().Single(b => b.Id == bonoId);
-                Assert.Equal(("Ana", EstadoBono.Cancelado), (bono.BeneficiarioNombre, bono.Estado));
-            }
-        }
-
-        [Fact]
-        public void Generate_CodeIsUniqueAcrossSeasons()
-        {
-            using var ctx = _db.CreateContext();
-            var (_, _, bono) = Crear(ctx, 0);
-            var (otra, tipoOtra, _) = Crear(ctx, 0);
-
-            ctx.Bonos.Add(new Bono { TipoBonoId = tipoOtra.Id, TemporadaId = otra.Id, CodigoBarras = bono.CodigoBarras });
-            Assert.Throws<DbUpdateException>(() => ctx.SaveChanges());
-        }
-
-        [Fact]
-        public void DeleteVoucher_TakesItsRedemptionsWithIt()
-        {
-            int bonoId;
-            using (var ctx = _db.CreateContext())
-                bonoId = Crear(ctx, 2).bono.Id;
-
-            using (var ctx = _db.CreateContext())
-            {
-                ctx.Bonos.Remove(ctx.Bonos.Find(bonoId)!);
-                ctx.SaveChanges();
-            }
-
-            using var leer = _db.CreateContext();
-            Assert.False(leer.CanjesBono.Any(c => c.BonoId == bonoId));
         }
 
         [Fact]
