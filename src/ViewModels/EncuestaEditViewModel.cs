@@ -397,9 +397,15 @@ public class EncuestaEditViewModel : BaseViewModel
                 // ones are the tracked rows, with the fields copied onto them above.
                 if (preguntaDb.Id == 0)
                 {
+                    // Only the dialog's options are stored, not the presets it started with.
+                    preguntaDb.Opciones.Clear();
                     preguntaDb.Encuesta = encuesta;
                     ctx.EncuestaPreguntas.Add(preguntaDb);
                 }
+
+                // Existing options take the order renumbered in the dialog.
+                foreach (var op in pe.Opciones.Where(o => o.Id != 0))
+                    preguntaDb.Opciones.First(o => o.Id == op.Id).Orden = op.Orden;
 
                 // Guardar opciones nuevas
                 foreach (var op in pe.Opciones.Where(o => o.Id == 0))

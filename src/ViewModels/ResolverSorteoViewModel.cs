@@ -68,10 +68,11 @@ public class ResolverSorteoViewModel : BaseViewModel
     /// </summary>
     public string PasoNumero => UsarRango ? "2" : "1";
 
-    public string RangoDesde { get => _rangoDesde; set => SetProperty(ref _rangoDesde, value); }
-    public string RangoHasta { get => _rangoHasta; set => SetProperty(ref _rangoHasta, value); }
+    // A new number or range clears the winner found, so Confirmar stores only the one found for it.
+    public string RangoDesde { get => _rangoDesde; set { if (SetProperty(ref _rangoDesde, value)) LimpiarResultado(); } }
+    public string RangoHasta { get => _rangoHasta; set { if (SetProperty(ref _rangoHasta, value)) LimpiarResultado(); } }
     public string RangoInfo { get => _rangoInfo; set => SetProperty(ref _rangoInfo, value); }
-    public string NumeroSeleccionado { get => _numeroSeleccionado; set => SetProperty(ref _numeroSeleccionado, value); }
+    public string NumeroSeleccionado { get => _numeroSeleccionado; set { if (SetProperty(ref _numeroSeleccionado, value)) LimpiarResultado(); } }
     public bool MostrarResultado { get => _mostrarResultado; set => SetProperty(ref _mostrarResultado, value); }
     public bool MostrarSinGanador { get => _mostrarSinGanador; set => SetProperty(ref _mostrarSinGanador, value); }
     public string NumeroGanadorTexto { get => _numeroGanadorTexto; set => SetProperty(ref _numeroGanadorTexto, value); }
@@ -270,7 +271,7 @@ public class ResolverSorteoViewModel : BaseViewModel
     private async void ConfirmarGanador()
     {
         // A winner must have been found by BuscarGanador for the selected prize. Changing the
-        // prize or the method clears it.
+        // prize, the method, the number or the range clears it.
         if (_ganadorEncontrado == null || PremioSeleccionado == null) return;
         // Kept here: removing the prize from the bound list below can clear both.
         var premio = PremioSeleccionado;
