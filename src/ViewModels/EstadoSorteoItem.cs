@@ -9,6 +9,5 @@ namespace ClubManager.ViewModels
     {
         public EstadoSorteo Value { get; set; }
         public string Texto { get; set; } = "";
-        public override string ToString() => Texto;
     }
 }

@@ -56,9 +56,7 @@ namespace ClubManager.ViewModels
             try
             {
                 using var context = new ClubDbContext();
-                var creadas = CrearEntradas(context, _tipoEntrada.Id, Cantidad);
-                HistorialService.Log($"Creadas {creadas.Count} entradas de tipo '{_tipoEntrada.Nombre}'",
-                    "Entradas", "TipoEntrada", _tipoEntrada.Id);
+                CrearEntradas(context, _tipoEntrada.Id, Cantidad);
                 CloseAction?.Invoke(true);
             }
             catch (Exception ex)

@@ -92,10 +92,9 @@ namespace ClubManager.Views
                 List<Entrada> entradas;
                 using (var db = new ClubDbContext())
                 {
-                    var soloNoImpresas = SoloNoImpresas.IsChecked == true;
                     entradas = db.Entradas.AsNoTracking()
                         .Include(x => x.TipoEntrada).ThenInclude(t => t.Partido)
-                        .Where(x => x.TipoEntradaId == _tipo.Id && (!soloNoImpresas || !x.Impreso))
+                        .Where(x => x.TipoEntradaId == _tipo.Id)
                         .OrderBy(x => x.Id)
                         .ToList();
                 }
@@ -123,16 +122,11 @@ namespace ClubManager.Views
                 }
                 dialog.PrintDocument(documento.DocumentPaginator, $"Entradas {_tipo.Nombre}");
 
-                if (MarcarImpresas.IsChecked == true)
-                {
-                    var ids = entradas.Select(x => x.Id).ToList();
-                    using var db = new ClubDbContext();
+                var ids = entradas.Select(x => x.Id).ToList();
+                using (var db = new ClubDbContext())
                     db.Entradas.Where(x => ids.Contains(x.Id))
                         .ExecuteUpdate(s => s.SetProperty(x => x.Impreso, true));
-                }
                 EstadoTexto.Text = $"{entradas.Count} entradas enviadas a la impresora.";
-                HistorialService.Log($"Impresas {entradas.Count} entradas de tipo '{_tipo.Nombre}'",
-                    "Entradas", "TipoEntrada", _tipo.Id);
             }
             catch (Exception ex)
             {

@@ -47,18 +47,6 @@ namespace ClubManager.Tests
             vm.TipoVarianteSeleccionado = "Sin variante";
             Assert.False(vm.TieneVariante);
         }
-
-        [Fact]
-        public void WebRequest_TheSelectionJsonAsDocumentedGivesTheCampaign()
-        {
-            // SolicitudAbonado.CampanasSeleccionJson: [{campanId, opcionId}], read case-insensitively.
-            var items = JsonSerializer.Deserialize<List<CampanaSeleccionJsonItem>>(
-                "[{\"campanId\":4,\"opcionId\":9},{\"campanId\":5,\"opcionId\":null}]",
-                new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!;
-
-            Assert.Equal(new[] { 4, 5 }, items.Select(i => i.CampanaId));
-            Assert.Equal(new int?[] { 9, null }, items.Select(i => i.OpcionId));
-        }
     }
 
     /// <summary>

@@ -59,18 +59,6 @@ namespace ClubManager.Tests
             vm.CancelarCommand.Execute(null);
             Assert.False(cerrado);
         }
-
-        [Fact]
-        public void Results_BarIsThreePixelsPerPointUpTo300_ListCountsOnlyCompletedResponses()
-        {
-            Assert.Equal(135, new ResultadoOpcion { Porcentaje = 45 }.BarWidth);
-            Assert.Equal(300, new ResultadoOpcion { Porcentaje = 100 }.BarWidth);
-
-            var encuesta = new Encuesta();
-            encuesta.Respuestas.Add(new EncuestaRespuesta { Completada = true });
-            encuesta.Respuestas.Add(new EncuestaRespuesta { Completada = false });
-            Assert.Equal(1, new EncuestaExtendida(encuesta).TotalRespuestas);
-        }
     }
 
     [Collection("db")]

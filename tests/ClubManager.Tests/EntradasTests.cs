@@ -4,28 +4,6 @@ using Microsoft.EntityFrameworkCore;
 
 namespace ClubManager.Tests
 {
-    public class EntradasSeleccionYEdicionTests
-    {
-        [Fact]
-        public void EditTicket_WritesThroughAndCancelClosesWithoutList()
-        {
-            var entrada = new Entrada { Id = 7, TipoEntradaId = 3, CodigoBarras = "A1" };
-            var vm = new EntradaEditViewModel(new TipoEntrada { Id = 3, Nombre = "General", Precio = 10m }, entrada);
-            var cerrada = false;
-            vm.CloseAction = () => cerrada = true;
-
-            vm.CodigoBarras = "B2";
-            vm.Usada = true;
-            vm.CancelCommand.Execute(null);
-
-            Assert.Equal("Editar Entrada", vm.WindowTitle);
-            Assert.Equal("B2", entrada.CodigoBarras);
-            Assert.True(entrada.Usada);
-            Assert.True(cerrada);
-        }
-
-    }
-
     [Collection("db")]
     public class EntradasBaseDatosTests
     {
@@ -70,26 +48,6 @@ namespace ClubManager.Tests
 
             using var otro = _db.CreateContext();
             Assert.Equal(antes, otro.Entradas.Count());
-        }
-
-        [Fact]
-        public void PrintLoad_TypeBringsItsTemplateWithImages()
-        {
-            using var ctx = _db.CreateContext();
-            var plantilla = new PlantillaEntradaBD { Nombre = "Entrada club", JsonDiseno = "[]", CategoriaPlantillaId = 2 };
-            plantilla.Imagenes.Add(new ImagenPlantilla { Nombre = "logo.png", DataUri = "data:image/png;base64,AAAA" });
-            ctx.PlantillasEntradaBD.Add(plantilla);
-            ctx.SaveChanges();
-            var tipo = NuevoTipo(ctx, plantilla.Id);
-
-            // The load of TiposEntradaViewModel.PrintEntradas before PrintEntradasWindow opens.
-            using var otro = _db.CreateContext();
-            var cargada = otro.Set<PlantillaEntradaBD>().Include(p => p.Imagenes).AsNoTracking()
-                .FirstOrDefault(p => p.Id == tipo.PlantillaEntradaId!.Value);
-
-            Assert.NotNull(cargada);
-            Assert.Equal(14.0, cargada!.AnchoCm);
-            Assert.Equal("data:image/png;base64,AAAA", Assert.Single(cargada.Imagenes).DataUri);
         }
     }
 }

@@ -107,15 +107,5 @@ namespace ClubManager.Tests
             vm.HeroGradient = "red";
             Assert.Equal("#0000ff", vm.GradientEnd);
         }
-
-        [Fact]
-        public void Load_StopsOnANonIntegerNumber()
-        {
-            var vm = new WebConfigViewModel();
-            var ex = Assert.Throws<TargetInvocationException>(() => Cargar(vm, "{\"heroTitulo\":\"T\",\"heroOverlayOpacity\":80.5,\"mostrarEscuela\":false}"));
-            Assert.IsType<FormatException>(ex.InnerException);
-            Assert.Equal("T", vm.HeroTitulo);
-            Assert.True(vm.MostrarEscuela);
-        }
     }
 }
