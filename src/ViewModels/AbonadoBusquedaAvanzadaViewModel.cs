@@ -163,7 +163,7 @@ namespace ClubManager.ViewModels
 
         private void UpdateSelectionSummary()
         {
-            SelectedCount = Filtrados.Count(i => i.IsSelected);
+            SelectedCount = Todos.Count(i => i.IsSelected);
             (AceptarCommand as RelayCommand)?.RaiseCanExecuteChanged();
             OnPropertyChanged(nameof(ResumenSeleccion));
         }

@@ -45,12 +45,6 @@ namespace ClubManager.Views
 
         private async void Guardar_Click(object sender, RoutedEventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(_abonado.Nombre) || string.IsNullOrWhiteSpace(_abonado.Apellidos))
-            {
-                ErrorText.Text = "El nombre y los apellidos son obligatorios.";
-                return;
-            }
-
             try
             {
                 using var ctx = new ClubDbContext();
