@@ -324,9 +324,7 @@ namespace ClubManager.Services
 
         private static Canvas CrearTarjeta(PlantillaTarjeta plantilla, Dictionary<string, string> datos, bool anverso)
         {
-            var elementos = anverso
-                ? (plantilla.ElementosAnverso?.Count > 0 ? plantilla.ElementosAnverso : plantilla.Elementos)
-                : plantilla.ElementosReverso;
+            var elementos = anverso ? plantilla.ElementosAnverso : plantilla.ElementosReverso;
             var canvas = new Canvas { Width = plantilla.Ancho, Height = plantilla.Alto, ClipToBounds = true, Background = Brushes.White };
             foreach (var el in (elementos ?? new List<ElementoTarjeta>()).Where(x => x.Visible).OrderBy(x => x.ZIndex))
             {

@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 using ClubManager.Commands;
 using ClubManager.Data;
+using ClubManager.Extensions;
 using ClubManager.Helpers;
 using ClubManager.Models;
 using ClubManager.Services;
@@ -683,7 +684,7 @@ namespace ClubManager.ViewModels
 
 
             var templateService = new TemplateService();
-            var plantilla = await templateService.GetPlantillaPredeterminadaAsync();
+            var plantilla = await PlantillaPredeterminadaAsync(templateService);
             if (plantilla == null)
             {
                 MessageBox.Show("No hay plantilla predeterminada configurada.", "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -746,7 +747,7 @@ namespace ClubManager.ViewModels
             if (!selected.Any()) return;
 
             var templateService = new TemplateService();
-            var plantilla = await templateService.GetPlantillaPredeterminadaAsync();
+            var plantilla = await PlantillaPredeterminadaAsync(templateService);
             if (plantilla == null)
             {
                 MessageBox.Show("No hay plantilla predeterminada.", "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -801,6 +802,20 @@ namespace ClubManager.ViewModels
             {
                 MessageBox.Show("Error durante la impresión de tarjetas.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
+        }
+
+        /// <summary>
+        /// The default card template. With none stored, a basic PVC template is saved as the
+        /// default (its elements on the front) and used.
+        /// </summary>
+        private static async Task<PlantillaTarjeta?> PlantillaPredeterminadaAsync(TemplateService templateService)
+        {
+            var plantilla = await templateService.GetPlantillaPredeterminadaAsync();
+            if (plantilla != null) return plantilla;
+            plantilla = PvcCardExtensions.CreatePvcTemplateWithBasicElements();
+            plantilla.ElementosAnverso = plantilla.Elementos;
+            plantilla.EsPredeterminada = true;
+            return await templateService.GuardarPlantillaAsync(plantilla) ? plantilla : null;
         }
 
         private void WriteNfc(AbonadoGeneralSelectableViewModel abonadoVm)

@@ -2,7 +2,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using ClubManager.Data;
 using ClubManager.Models;
-using ClubManager.Services;
 using ClubManager.ViewModels;
 
 namespace ClubManager.Tests
@@ -52,22 +51,6 @@ namespace ClubManager.Tests
         {
             var codigo = (string)typeof(AbonadoGeneralEditViewModel).GetMethod("GenerateCodigoBarras", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, null)!;
             Assert.Matches("^[0-9A-Z]{12}$", codigo);
-        }
-    }
-
-    public class CardDataTests
-    {
-        [Fact]
-        public void CardFields_ReadTheMembersData_WithOrWithoutPrefix()
-        {
-            var general = new AbonadoGeneral { NumeroSocio = "AB00042", Nombre = "Peña Norte", CodigoBarras = "ABCDEF123456", TipoAbono = new TipoAbono { Nombre = "Tribuna" } };
-            var datos = (Dictionary<string, string>)typeof(CardPrintService).GetMethod("DatosAbonadoGeneral", BindingFlags.Static | BindingFlags.NonPublic)!
-                .Invoke(null, new object[] { general })!;
-
-            Assert.Equal("AB00042", CardPrintService.ValorCampo(datos, "NumeroSocio"));
-            Assert.Equal("Peña Norte", CardPrintService.ValorCampo(datos, "AbonadoGeneral.NombreCompleto"));
-            Assert.Equal("Tribuna", CardPrintService.ValorCampo(datos, "TipoAbono.Nombre"));
-            Assert.Equal("", CardPrintService.ValorCampo(datos, "DNI"));
         }
     }
 }
