@@ -173,6 +173,11 @@ namespace ClubManager.ViewModels
         public ICommand PrintSelectedCardsCommand { get; private set; }
         public ICommand WriteNfcCommand { get; private set; }
 
+        // Historial de accesos, abonados de un gestor y estadísticas de un tipo
+        public ICommand ShowAccessHistoryCommand { get; private set; }
+        public ICommand ShowGestorAbonadosCommand { get; private set; }
+        public ICommand ShowTipoAbonoStatsCommand { get; private set; }
+
         // Comandos para marcar como impreso seleccionados
         public ICommand MarkSelectedAsPrintedCommand { get; private set; }
         public ICommand MarkSelectedAsNotPrintedCommand { get; private set; }
@@ -225,6 +230,9 @@ namespace ClubManager.ViewModels
             MarkSelectedAsPrintedCommand = new RelayCommand(MarkSelectedAsPrinted, () => CanEdit && HasSelectedItems);
             MarkSelectedAsNotPrintedCommand = new RelayCommand(MarkSelectedAsNotPrinted, () => CanEdit && HasSelectedItems);
             ClearSelectionCommand = new RelayCommand(ClearSelection, () => HasSelectedItems);
+            ShowAccessHistoryCommand = new RelayCommand<AbonadoGeneralSelectableViewModel>(ShowAccessHistory, a => a != null);
+            ShowGestorAbonadosCommand = new RelayCommand(ShowGestorAbonados, () => SelectedGestorFilter?.Id > 0);
+            ShowTipoAbonoStatsCommand = new RelayCommand(ShowTipoAbonoStats, () => SelectedTipoAbonoFilter?.Id > 0);
         }
 
 
@@ -854,6 +862,42 @@ namespace ClubManager.ViewModels
                 LogAction($"Escrita NFC {abonadoVm.AbonadoGeneral.NumeroSocio}");
                 MessageBox.Show("NFC programada correctamente.", "Éxito", MessageBoxButton.OK, MessageBoxImage.Information);
             }
+        }
+
+        // ==================== HISTORIAL, GESTOR Y TIPO ====================
+        private void ShowAccessHistory(AbonadoGeneralSelectableViewModel abonadoVm)
+        {
+            if (abonadoVm?.AbonadoGeneral == null) return;
+            new HistorialAccesosAbonadoWindow(new HistorialAccesosAbonadoViewModel(abonadoVm.AbonadoGeneral.Id, _temporada.Id, true))
+                { Owner = Application.Current.MainWindow }.ShowDialog();
+        }
+
+        /// <summary>The members of the gestor chosen in the gestor filter.</summary>
+        private async void ShowGestorAbonados()
+        {
+            if (!(SelectedGestorFilter?.Id > 0)) return;
+            Gestor? gestor;
+            using (var context = new ClubDbContext())
+            {
+                gestor = await context.Set<Gestor>().Include(g => g.Abonados.OrderBy(a => a.NumeroSocio))
+                    .FirstOrDefaultAsync(g => g.Id == SelectedGestorFilter.Id);
+            }
+            if (gestor == null) return;
+            new AbonadosGestorWindow(new AbonadosGestorViewModel(gestor)) { Owner = Application.Current.MainWindow }.ShowDialog();
+        }
+
+        /// <summary>The figures of the pass type chosen in the type filter, over the season's members.</summary>
+        private async void ShowTipoAbonoStats()
+        {
+            var tipo = SelectedTipoAbonoFilter;
+            if (!(tipo?.Id > 0)) return;
+            List<Abonado> abonados;
+            using (var context = new ClubDbContext())
+            {
+                abonados = await context.Set<Abonado>().Include(a => a.Gestor)
+                    .Where(a => a.TemporadaId == _temporada.Id).OrderBy(a => a.NumeroSocio).ToListAsync();
+            }
+            new TipoAbonoStatsWindow(new TipoAbonoStatsViewModel(tipo, abonados)) { Owner = Application.Current.MainWindow }.ShowDialog();
         }
 
         // ==================== MÉTODOS AUXILIARES ====================

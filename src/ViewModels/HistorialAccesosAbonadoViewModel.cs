@@ -94,7 +94,7 @@ public class HistorialAccesosAbonadoViewModel : BaseViewModel
         _temporadaId = temporadaId;
         ActualizarCommand = new RelayCommand(CargarDatos);
         ExportarCommand = new RelayCommand(Exportar);
-        CerrarCommand = new RelayCommand(() => { });
+        CerrarCommand = new RelayCommand(Cerrar);
         // Header data loads before the history. Both calls run synchronously on the caller's
         // thread and each opens its own context.
         CargarDatosAbonado();
@@ -110,7 +110,7 @@ public class HistorialAccesosAbonadoViewModel : BaseViewModel
         _temporadaId = temporadaId;
         ActualizarCommand = new RelayCommand(CargarDatos);
         ExportarCommand = new RelayCommand(Exportar);
-        CerrarCommand = new RelayCommand(() => { });
+        CerrarCommand = new RelayCommand(Cerrar);
         CargarDatosAbonadoGeneral();
         CargarDatos();
     }
@@ -261,8 +261,33 @@ public class HistorialAccesosAbonadoViewModel : BaseViewModel
         StatusMessage = $"Mostrando {AccesosFiltrados.Count} de {TotalPartidosAsistidos} partidos";
     }
 
+    private void Cerrar() =>
+        System.Windows.Application.Current.Windows.OfType<System.Windows.Window>().FirstOrDefault(w => w.DataContext == this)?.Close();
+
     private void Exportar()
     {
-        StatusMessage = "Exportación no implementada";
+        try
+        {
+            var saveFileDialog = new Microsoft.Win32.SaveFileDialog
+            {
+                Filter = "Archivo CSV (*.csv)|*.csv|Todos los archivos (*.*)|*.*",
+                DefaultExt = "csv",
+                FileName = $"HistorialAccesos_{NumeroSocio}_{DateTime.UtcNow:yyyyMMdd_HHmm}.csv"
+            };
+            if (saveFileDialog.ShowDialog() != true) return;
+
+            // Writes the filtered list, as shown.
+            var csv = new System.Text.StringBuilder();
+            csv.AppendLine("Fecha,EquipoLocal,EquipoVisitante,Competicion,Jornada,Resultado,PrimerAcceso,UltimoAcceso,Accesos,TipoAcceso,Estado");
+            foreach (var a in AccesosFiltrados)
+                csv.AppendLine($"{a.FechaTexto},{a.NombreLocal},{a.NombreVisitante},{a.Competicion},{a.Jornada},{a.Resultado}," +
+                               $"{a.PrimerAccesoTexto},{a.UltimoAccesoTexto},{a.TotalAccesos},{a.TipoAcceso},{a.Estado}");
+            System.IO.File.WriteAllText(saveFileDialog.FileName, csv.ToString(), System.Text.Encoding.UTF8);
+            StatusMessage = $"Historial exportado: {saveFileDialog.FileName}";
+        }
+        catch (Exception ex)
+        {
+            StatusMessage = $"Error exportando: {ex.Message}";
+        }
     }
 }

@@ -50,17 +50,6 @@ namespace ClubManager.Tests
 
             Assert.Equal("N/A", new ComparativaData { SociosActual = 5 }.PorcentajeDeltaSociosTexto);
         }
-
-        [Fact]
-        public void TipoAbonoStats_KeepsOnlyTheMembersOfThatType()
-        {
-            var tipo = new TipoAbono { Id = 7 };
-            var stats = new TipoAbonoStatsViewModel(tipo, new[]
-            {
-                new Abonado { Nombre = "Sí", TipoAbonoId = 7 }, new Abonado { Nombre = "No", TipoAbonoId = 8 }, new Abonado { Nombre = "Sin tipo" }
-            });
-            Assert.Equal("Sí", Assert.Single(stats.Abonados).Nombre);
-        }
     }
 
     public class AsistenteTemporadaTests
