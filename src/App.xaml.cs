@@ -123,30 +123,37 @@ namespace ClubManager
         private static async Task GuardarConfiguracionInicialAsync(ConfiguracionInicialViewModel datos)
         {
             using var ctx = new ClubDbContext();
+            // The season is saved first for its id; the transaction keeps the whole save one step.
+            using var transaccion = await ctx.Database.BeginTransactionAsync();
             int anioInicio = int.Parse(datos.TemporadaActual.Split('-')[0]);
-            ctx.Temporadas.Add(new Temporada
+            var temporada = new Temporada
             {
                 Nombre = datos.TemporadaActual,
                 FechaInicio = new DateTime(anioInicio, 7, 1, 0, 0, 0, DateTimeKind.Utc),
                 FechaFin = new DateTime(anioInicio + 1, 6, 30, 0, 0, 0, DateTimeKind.Utc),
                 EsActiva = true
-            });
+            };
+            ctx.Temporadas.Add(temporada);
+            await ctx.SaveChangesAsync();
 
             var configuracion = await ctx.Configuracion.FirstAsync();
             configuracion.NombreClub = datos.NombreClub.Trim();
+            configuracion.TemporadaId = temporada.Id;
             configuracion.FechaModificacion = DateTime.UtcNow;
 
-            // A blank user name or password keeps the seeded one, so the administrator can still
-            // sign in.
+            // A blank field keeps the seeded value, so the administrator can still sign in.
             var admin = await ctx.Usuarios.OrderBy(u => u.Id).FirstAsync(u => u.Rol == "SuperAdministrador");
-            admin.NombreCompleto = datos.AdminNombre.Trim();
-            admin.Email = datos.AdminEmail.Trim();
+            if (!string.IsNullOrWhiteSpace(datos.AdminNombre))
+                admin.NombreCompleto = datos.AdminNombre.Trim();
+            if (!string.IsNullOrWhiteSpace(datos.AdminEmail))
+                admin.Email = datos.AdminEmail.Trim();
             if (!string.IsNullOrWhiteSpace(datos.AdminUsuario))
                 admin.NombreUsuario = datos.AdminUsuario.Trim();
             if (!string.IsNullOrWhiteSpace(datos.AdminPassword))
                 admin.PasswordHash = PasswordHelper.Hash(datos.AdminPassword);
 
             await ctx.SaveChangesAsync();
+            await transaccion.CommitAsync();
         }
 
         private void MostrarLogin()
@@ -157,8 +164,7 @@ namespace ClubManager
                 onSuccess: async () =>
                 {
                     correcto = true;
-                    await AbrirVentanaPrincipalAsync();
-                    login.Close();
+                    await AbrirVentanaPrincipalAsync(login);
                 },
                 onCancel: Shutdown);
             // Closing the login window without signing in ends the program.
@@ -167,7 +173,8 @@ namespace ClubManager
             login.Show();
         }
 
-        private async Task AbrirVentanaPrincipalAsync()
+        /// <summary>Shows the main window and closes the login window at once.</summary>
+        private async Task AbrirVentanaPrincipalAsync(Window login)
         {
             var temporada = MainViewModel.CargarTemporadaActiva();
             if (temporada == null)
@@ -200,6 +207,7 @@ namespace ClubManager
             ventana.Closed += (_, _) => { if (!cerrandoSesion) Shutdown(); };
             MainWindow = ventana;
             ventana.Show();
+            login.Close();
 
             await ComprobarActualizacionAsync();
             await _actualizaciones.ShowWhatsNewIfUpdatedAsync(ventana);

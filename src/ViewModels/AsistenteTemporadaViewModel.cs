@@ -1176,6 +1176,7 @@ namespace ClubManager.ViewModels
                 if (config != null)
                 {
                     config.Version = NombreTemporada;
+                    config.TemporadaId = nuevaTemporada.Id;
                 }
 
                 await context.SaveChangesAsync();

@@ -281,6 +281,7 @@ namespace ClubManager.ViewModels
                 var config = await context.Configuracion.FirstOrDefaultAsync();
                 // The configuration row, when present, takes the season name as its Version value.
                 if (config != null) config.Version = target.Nombre;
+                if (config != null) config.TemporadaId = target.Id;
                 await context.SaveChangesAsync();
 
                 // Updated only after a successful save, so the delete guard now protects the newly
