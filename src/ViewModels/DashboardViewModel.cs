@@ -114,7 +114,9 @@ namespace ClubManager.ViewModels
                 try
                 {
                     var savedWidgets = JsonSerializer.Deserialize<DashboardWidget[]>(layout.JsonLayout) ?? Array.Empty<DashboardWidget>();
-                    foreach (var w in savedWidgets)
+                    // Only the tiles the catalogue offers this user, so a tile whose permission is
+                    // gone is not shown.
+                    foreach (var w in savedWidgets.Where(w => TodosLosWidgets.Any(i => i.Id == w.Id)))
                     {
                         Widgets.Add(w);
                     }
@@ -143,12 +145,14 @@ namespace ClubManager.ViewModels
         }
 
         /// <summary>
-        /// Discards unsaved edits by reloading the stored layout from the database.
+        /// Discards unsaved edits by reloading the stored layout from the database, with the tiles'
+        /// current values.
         /// </summary>
         private void CancelarEdicion()
         {
             ModoEdicion = false;
             CargarLayoutUsuario();
+            ActualizarValoresWidgets();
         }
 
         public void ActualizarValoresWidgets()
