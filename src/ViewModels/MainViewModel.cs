@@ -110,7 +110,7 @@ namespace ClubManager.ViewModels
             Agregar("Registro de partidos", permisos?.CanAccessControlAcceso == true, () => new RegistroPartidosViewModel(Temporada));
             Agregar("Equipos", permisos?.CanAccessEquipos == true, () => new EquiposViewModel(Temporada));
             Agregar("Entradas", permisos?.CanAccessPartidos == true, () => new EntradasViewModel(Temporada));
-            Agregar("Diseñador de entradas", permisos?.CanAccessTemplates == true, () => new EntradaDesignerViewModel(Temporada));
+            Agregar("Diseñador de entradas", permisos?.CanAccessPlantillas == true, () => new EntradaDesignerViewModel(Temporada));
             Agregar("Bonos", permisos?.CanAccessBonos == true, () => new BonosViewModel(Temporada));
             Agregar("Patrocinadores", permisos?.CanAccessPatrocinadores == true, () => new PatrocinadoresViewModel(Temporada));
             Agregar("Lonas de campo", permisos?.CanAccessLonasCampo == true, () => new LonasCampoViewModel(Temporada));
