@@ -85,6 +85,7 @@ public static class PlanLimitsService
             http.DefaultRequestHeaders.Add("X-Tenant-Key", info.ApiKey);
 
             var resp = await http.GetAsync($"{info.ApiUrl.TrimEnd('/')}/api/tenant/validate");
+            await MaintenanceGuardService.CheckResponseAsync(resp);
             if (!resp.IsSuccessStatusCode) return;
 
             var json = await resp.Content.ReadAsStringAsync();

@@ -861,6 +861,7 @@ namespace ClubManager.ViewModels
                 using var req = new HttpRequestMessage(HttpMethod.Get, endpoint);
                 req.Headers.Add("X-Tenant-Key", tenant.ApiKey);
                 var response = await _http.SendAsync(req);
+                await MaintenanceGuardService.CheckResponseAsync(response);
                 if (!response.IsSuccessStatusCode)
                 {
                     string err = await response.Content.ReadAsStringAsync();
@@ -927,6 +928,7 @@ namespace ClubManager.ViewModels
                 };
                 req.Headers.Add("X-Tenant-Key", tenant.ApiKey);
                 var response = await _http.SendAsync(req);
+                await MaintenanceGuardService.CheckResponseAsync(response);
 
                 // Only a success status counts as saved. On failure the response body is shown and
                 // the local values stay as edited, so the user can try again.
