@@ -20,6 +20,8 @@ namespace ClubManager.ViewModels
         {
             Temporada = temporada;
             _configuracion = _configuracionService.GetConfiguracion();
+            _configuracion.OpcionesImpresion.ImpresorasDisponibles =
+                new CardPrintService(new TemplateService(), _configuracionService).GetImpresorasDisponibles();
             GuardarCommand = new RelayCommand(Guardar);
             ExportarCommand = new RelayCommand(Exportar);
             ImportarCommand = new RelayCommand(Importar);
