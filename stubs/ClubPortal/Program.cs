@@ -1,6 +1,6 @@
 // ClubPortal stand-in: a small ASP.NET Core minimal API in place of the club's web portal, which is
-// not rebuilt here. It answers the calls ClubManager makes on its API URL (api_url.txt, or the
-// activation's ApiUrl) from what it has been given since it started, kept in memory only; it holds
+// not rebuilt here. It answers the calls ClubManager makes on its API URL (api_url.txt) from what
+// it has been given since it started, kept in memory only; it holds
 // no canned data. Its licence/plan validation (/api/tenant/validate) always refuses, so the program
 // keeps its local plan. The /api/admin/* calls are how one gives it announcements, releases, the
 // club name and live notifications.
@@ -41,10 +41,8 @@ app.MapPost("/api/solicitudes/{token}/notificar", (string token) =>
         (_, l) => { lock (l) l.Add(DateTime.UtcNow); return l; });
     return Results.Ok(new { token, notificaciones = veces.Count });
 });
-app.MapGet("/api/solicitudes/{token}", (string token) =>
-    estado.Solicitudes.TryGetValue(token, out var l) ? Results.Ok(new { token, notificadas = l }) : Results.NotFound());
 
-// Connection test of the web config screen, and the web's public club config.
+// The web's public club config.
 app.MapGet("/api/config/club", () =>
 {
     var club = estado.Clubs.Values.OrderByDescending(c => c.Modificado).FirstOrDefault();
