@@ -1,7 +1,6 @@
 using System.Windows;
 using ClubManager.Data;
 using ClubManager.Models;
-using ClubManager.Services;
 
 namespace ClubManager.Views
 {
@@ -69,9 +68,6 @@ namespace ClubManager.Views
                 }
                 CopiarDatos(_edicion, equipo);
                 ctx.SaveChanges();
-
-                HistorialService.Log(_original == null ? $"Creado equipo: {equipo.Nombre}" : $"Editado equipo: {equipo.Nombre}",
-                    "Equipos", "Equipo", equipo.Id);
                 DialogResult = true;
             }
             catch (Exception ex)
