@@ -64,6 +64,7 @@ namespace ClubManager.ViewModels
         public ICommand EditPartidoCommand { get; }
         public ICommand DeletePartidoCommand { get; }
         public ICommand ShowTiposEntradaCommand { get; }
+        public ICommand ShowResultadoCommand { get; }
 
         public PartidosViewModel(Temporada temporada)
         {
@@ -73,6 +74,7 @@ namespace ClubManager.ViewModels
             EditPartidoCommand = new RelayCommand(EditPartido, () => SelectedPartido != null);
             DeletePartidoCommand = new RelayCommand(DeletePartido, () => SelectedPartido != null);
             ShowTiposEntradaCommand = new RelayCommand<Partido>(ShowTiposEntrada, p => p != null);
+            ShowResultadoCommand = new RelayCommand<Partido>(ShowResultado, p => p != null);
             LoadPartidos();
         }
 
@@ -210,6 +212,17 @@ namespace ClubManager.ViewModels
                 Owner = System.Windows.Application.Current.MainWindow
             };
             dialog.ShowDialog();
+        }
+
+        private void ShowResultado(Partido partido)
+        {
+            if (partido == null) return;
+            var dialog = new ResultadoPartidoWindow(partido)
+            {
+                Owner = System.Windows.Application.Current.MainWindow
+            };
+            if (dialog.ShowDialog() == true)
+                LoadPartidos();
         }
     }
 }

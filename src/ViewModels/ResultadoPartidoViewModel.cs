@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Input;
 using ClubManager.Commands;
+using ClubManager.Data;
 using ClubManager.Models;
 using ClubManager.Views;
 
@@ -17,8 +18,8 @@ namespace ClubManager.ViewModels
         private int _golesVisitante;
 
         /// <summary>
-        /// Both arguments are required; the window is kept so Cancelar can set its result and close
-        /// it.
+        /// Both arguments are required; the window is kept so Finalizar and Cancelar can set its
+        /// result and close it.
         /// </summary>
         public ResultadoPartidoViewModel(Partido partido, ResultadoPartidoWindow window)
         {
@@ -53,6 +54,16 @@ namespace ClubManager.ViewModels
 
         private void Finalizar()
         {
+            // The match is read again by its Id, so the result is stored on the current row.
+            using var db = new ClubDbContext();
+            var partido = db.Partidos.First(p => p.Id == _partido.Id);
+            partido.MarcadorLocal = GolesLocal;
+            partido.MarcadorVisitante = GolesVisitante;
+            partido.Estado = EstadoPartido.Finalizado;
+            db.SaveChanges();
+
+            _window.DialogResult = true;
+            _window.Close();
         }
 
         private void Cancelar()

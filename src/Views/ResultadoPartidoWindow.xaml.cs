@@ -5,8 +5,8 @@ using ClubManager.ViewModels;
 namespace ClubManager.Views
 {
     /// <summary>
-    /// Final score of a match. The ViewModel keeps this window to close it (Cancelar sets
-    /// DialogResult false). Nothing in the program opens it yet.
+    /// Final score of a match, opened from the Partidos section. The ViewModel keeps this window
+    /// to close it (Finalizar sets DialogResult true, Cancelar false).
     /// </summary>
     public partial class ResultadoPartidoWindow : Window
     {
