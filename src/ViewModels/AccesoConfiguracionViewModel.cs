@@ -433,9 +433,9 @@ namespace ClubManager.ViewModels
 
         private async Task<bool> VerificarDisponibilidadNfc()
         {
-            // As written, this check always reports that no reader is available.
-            await Task.Delay(100);
-            return false;
+            // Asks the PC/SC reader through its detection, as the NFC writer window does.
+            using var nfc = new NfcService();
+            return (await nfc.DetectReaderAsync()).Disponible;
         }
     }
 }

@@ -120,6 +120,12 @@ public class RegistroPartidosViewModel : BaseViewModel
     public ICommand ExportarCommand { get; private set; } = null!;
     public ICommand VerDetalleCommand { get; private set; } = null!;
     public ICommand VerRegistroCommand { get; private set; } = null!;
+    public ICommand ConfigurarAccesoCommand { get; private set; } = null!;
+
+    /// <summary>
+    /// The gate settings show only to users who may configure the access control.
+    /// </summary>
+    public bool PuedeConfigurarAcceso => UserSession.Instance.CurrentPermissions?.CanConfigureControlAcceso ?? false;
 
     private void InitializeCommands()
     {
@@ -127,6 +133,7 @@ public class RegistroPartidosViewModel : BaseViewModel
         ExportarCommand = new RelayCommand(Exportar);
         VerRegistroCommand = new RelayCommand<object?>(VerRegistro);
         VerDetalleCommand = new RelayCommand<object?>(VerDetalle);
+        ConfigurarAccesoCommand = new RelayCommand(ConfigurarAcceso);
     }
 
     private async Task CargarDatosAsync()
@@ -452,6 +459,11 @@ public class RegistroPartidosViewModel : BaseViewModel
             };
             detalleWindow.ShowDialog();
         }
+    }
+
+    private void ConfigurarAcceso()
+    {
+        new AccesoConfiguracionWindow { Owner = System.Windows.Application.Current.MainWindow }.ShowDialog();
     }
 
     protected override void Dispose(bool disposing)

@@ -4,8 +4,8 @@ using ClubManager.ViewModels;
 namespace ClubManager.Views
 {
     /// <summary>
-    /// Gate access settings. Open it with ShowDialog: Guardar sets DialogResult. No screen of the
-    /// program opens it yet.
+    /// Gate access settings, opened with ShowDialog from the Registro de partidos section: Guardar
+    /// sets DialogResult.
     /// </summary>
     public partial class AccesoConfiguracionWindow : Window
     {
