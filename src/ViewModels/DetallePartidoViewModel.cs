@@ -149,18 +149,16 @@ namespace ClubManager.ViewModels
             }
         }
 
-        /// <summary>
-        /// The two status messages are set back to back, so only the second one is seen.
-        /// </summary>
-        private async void VerRegistroAccesos()
+        private void VerRegistroAccesos()
         {
             if (Partido == null) return;
 
             try
             {
-                using var dbContext = new ClubDbContext();
-                StatusMessage = "Cargando registro de accesos...";
-                StatusMessage = "Registro de accesos mostrado";
+                new Views.RegistroAccesoWindow(Partido)
+                {
+                    Owner = System.Windows.Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive)
+                }.ShowDialog();
             }
             catch (Exception ex)
             {
@@ -176,12 +174,9 @@ namespace ClubManager.ViewModels
 
             try
             {
-                StatusMessage = "Función de edición no implementada";
-                System.Windows.MessageBox.Show(
-                    "La función de editar partido estará disponible en una próxima versión.",
-                    "Información",
-                    System.Windows.MessageBoxButton.OK,
-                    System.Windows.MessageBoxImage.Information);
+                // The detail is reloaded only when the edit was saved.
+                if (new Views.PartidoEditWindow(Partido.Temporada, Partido).ShowDialog() == true)
+                    _ = CargarDatos();
             }
             catch (Exception ex)
             {
