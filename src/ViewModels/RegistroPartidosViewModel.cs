@@ -155,23 +155,24 @@ public class RegistroPartidosViewModel : BaseViewModel
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 // Collection changes run on the dispatcher because bound ObservableCollections
-                // must be modified on the UI thread.
-                Temporadas.Clear();
-                // 0 es el valor para "Todas las temporadas"
-                Temporadas.Add(new Models.Temporada { Id = 0, Nombre = "Todas las temporadas" });
-                foreach (var temp in temporadas)
+                // must be modified on the UI thread. The list is filled once: clearing it would
+                // make the combo write null back and queue another load.
+                if (Temporadas.Count == 0)
                 {
-                    Temporadas.Add(temp);
+                    // 0 es el valor para "Todas las temporadas"
+                    Temporadas.Add(new Models.Temporada { Id = 0, Nombre = "Todas las temporadas" });
+                    foreach (var temp in temporadas)
+                    {
+                        Temporadas.Add(temp);
+                    }
                 }
-                
-                // Si no hay temporada seleccionada, buscamos coincidencia o seleccionamos la primera
-                if (TemporadaSeleccionada == null)
-                {
-                    // Assigning through the property here also queues another CargarDatosAsync via
-                    // its setter.
-                    TemporadaSeleccionada = Temporadas.FirstOrDefault(t => t.Id == _temporada.Id) 
-                                           ?? Temporadas.FirstOrDefault();
-                }
+
+                // The chosen season is matched by Id to the list's own item, or the first one. The
+                // field is set, so no other load is queued.
+                var temporadaId = TemporadaSeleccionada?.Id ?? _temporada.Id;
+                _temporadaSeleccionada = Temporadas.FirstOrDefault(t => t.Id == temporadaId)
+                                       ?? Temporadas.First();
+                OnPropertyChanged(nameof(TemporadaSeleccionada));
             });
 
             // Tabs must be rebuilt before filtering, because ActualizarFiltrosAsync reads
