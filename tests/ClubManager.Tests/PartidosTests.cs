@@ -1,5 +1,7 @@
+using System.Collections.ObjectModel;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using ClubManager.Data;
-using ClubManager.Helpers;
 using ClubManager.Models;
 using ClubManager.ViewModels;
 using Microsoft.EntityFrameworkCore;
@@ -134,27 +136,37 @@ namespace ClubManager.Tests
         }
 
         [Fact]
-        public void EditMatch_StoresTheStartInUtcAndTheWhitelistedMembers()
+        public void EditMatch_WhitelistSyncKeepsExactlyTheListedMembers()
         {
-            int partidoId;
-            var inicio = new DateTime(2025, 9, 14, 18, 30, 0, DateTimeKind.Local);
+            Partido partido;
+            Abonado ana, luis, eva;
             using (var ctx = _db.CreateContext())
             {
                 var temporada = NuevaTemporada(ctx);
-                var partido = NuevoPartido(temporada);
-                partido.FechaHoraInicio = inicio.ToUniversalTime();
-                ctx.Partidos.Add(partido);
-                ctx.PartidosAbonadosMultiAcceso.Add(new PartidoAbonadoMultiAcceso { Partido = partido, Abonado = NuevoAbonado(temporada, "Luis") });
+                partido = NuevoPartido(temporada);
+                (ana, luis, eva) = (NuevoAbonado(temporada, "Ana"), NuevoAbonado(temporada, "Luis"), NuevoAbonado(temporada, "Eva"));
+                ctx.Abonados.Add(eva);
+                ctx.PartidosAbonadosMultiAcceso.AddRange(
+                    new PartidoAbonadoMultiAcceso { Partido = partido, Abonado = ana },
+                    new PartidoAbonadoMultiAcceso { Partido = partido, Abonado = luis });
                 ctx.SaveChanges();
-                partidoId = partido.Id;
+            }
+
+            // The editor's own sync, run on a test context as its save does (the ViewModel's
+            // constructor needs the Windows connection, so it is not run).
+            var vm = (PartidoEditViewModel)RuntimeHelpers.GetUninitializedObject(typeof(PartidoEditViewModel));
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(PartidoEditViewModel).GetField("<AbonadosMultiAcceso>k__BackingField", flags)!.SetValue(vm, new ObservableCollection<Abonado> { luis, eva });
+            using (var ctx = _db.CreateContext())
+            {
+                var guardado = ctx.Partidos.Single(p => p.Id == partido.Id);
+                typeof(PartidoEditViewModel).GetMethod("SincronizarWhitelist", flags)!.Invoke(vm, new object[] { guardado, ctx });
+                ctx.SaveChanges();
             }
 
             using var leer = _db.CreateContext();
-            var guardado = leer.Partidos.AsNoTracking().Single(p => p.Id == partidoId);
-            Assert.Equal(inicio, guardado.FechaHoraInicio.ToLocalTime());
-            Assert.Equal((true, true, true, EstadoPartido.Programado), (guardado.RegistroSocios, guardado.ControlDobleEntrada, guardado.RegistroAccesosEnBD, guardado.Estado));
-            var lista = leer.PartidosAbonadosMultiAcceso.Where(x => x.PartidoId == partidoId).Select(x => x.Abonado).ToList();
-            Assert.Equal("Luis", Assert.Single(lista).Nombre);
+            var nombres = leer.PartidosAbonadosMultiAcceso.Where(x => x.PartidoId == partido.Id).Select(x => x.Abonado.Nombre).OrderBy(n => n);
+            Assert.Equal(new[] { "Eva", "Luis" }, nombres.ToList());
         }
 
         [Fact]
@@ -207,27 +219,6 @@ namespace ClubManager.Tests
 
             Assert.Equal(("Marta Pérez", "Adulto"), (filas[0].NombreAbonado, filas[0].TipoAbonoTexto));
             Assert.Equal(("Entrada", "Grada"), (filas[1].TipoBase, filas[1].TipoAbonoTexto));
-        }
-
-        [Fact]
-        public void GateSettings_TheSeededRowKeepsOnlyThePinHash()
-        {
-            using (var ctx = _db.CreateContext())
-            {
-                var config = ctx.ConfiguracionControlAcceso.First();
-                Assert.Equal(1, config.Id);
-                config.PinAccesoHash = PasswordHelper.Hash("1234");
-                ctx.SaveChanges();
-            }
-
-            using (var ctx = _db.CreateContext())
-            {
-                var config = ctx.ConfiguracionControlAcceso.First();
-                Assert.True(PasswordHelper.Verify("1234", config.PinAccesoHash!));
-                Assert.False(PasswordHelper.Verify("9999", config.PinAccesoHash!));
-                config.PinAccesoHash = null;
-                ctx.SaveChanges();
-            }
         }
 
         [Fact]

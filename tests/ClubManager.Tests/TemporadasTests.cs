@@ -90,24 +90,6 @@ namespace ClubManager.Tests
         }
 
         [Fact]
-        public void Matches_AreAddedEveryFourteenDaysAt18LocalTime()
-        {
-            var vm = Asistente();
-            vm.FechaInicio = new DateTime(2031, 8, 1);
-            vm.EquipoLocalDefault = "Club";
-
-            vm.AgregarPartidoCommand.Execute(null);
-            vm.AgregarPartidoCommand.Execute(null);
-
-            Assert.Equal(new[] { "J1", "J2" }, vm.PartidosEditables.Select(p => p.Jornada));
-            Assert.All(vm.PartidosEditables, p => Assert.Equal(DateTimeKind.Utc, p.FechaHoraInicio.Kind));
-            Assert.Equal(new DateTime(2031, 8, 1, 18, 0, 0), vm.PartidosEditables[0].FechaHoraInicio.ToLocalTime());
-            Assert.Equal(new DateTime(2031, 8, 15, 18, 0, 0).ToString("dd/MM/yyyy HH:mm"), vm.PartidosEditables[1].FechaTexto);
-            Assert.Same(vm.PartidosEditables[1], vm.SelectedPartido);
-            Assert.Equal("Club", vm.PartidosEditables[0].NombreLocal);
-        }
-
-        [Fact]
         public void DateChange_RenamesTheSeason_AndTheLastStepSummarisesIt()
         {
             var vm = Asistente();
@@ -140,6 +122,42 @@ namespace ClubManager.Tests
             vm.StatusMessage = "";
             vm.SiguienteCommand.Execute(null);
             Assert.Equal(1, vm.PasoActual);
+        }
+    }
+
+    /// <summary>TZ is changed for the whole process, so no other test runs meanwhile.</summary>
+    [Collection("entorno")]
+    public class AsistenteTemporadaZonaTests
+    {
+        [Fact]
+        public void Matches_AreAddedEveryFourteenDaysAt18LocalTime()
+        {
+            var anterior = Environment.GetEnvironmentVariable("TZ");
+            // A zone away from UTC, where a start tagged with the wrong kind moves by hours.
+            Environment.SetEnvironmentVariable("TZ", "Europe/Madrid");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.NotEqual(TimeSpan.Zero, TimeZoneInfo.Local.BaseUtcOffset);
+                var vm = new AsistenteTemporadaViewModel(new Temporada { Id = -1, Nombre = "Origen" });
+                vm.FechaInicio = new DateTime(2031, 8, 1);
+                vm.EquipoLocalDefault = "Club";
+
+                vm.AgregarPartidoCommand.Execute(null);
+                vm.AgregarPartidoCommand.Execute(null);
+
+                Assert.Equal(new[] { "J1", "J2" }, vm.PartidosEditables.Select(p => p.Jornada));
+                Assert.All(vm.PartidosEditables, p => Assert.Equal(DateTimeKind.Utc, p.FechaHoraInicio.Kind));
+                Assert.Equal(new DateTime(2031, 8, 1, 18, 0, 0), vm.PartidosEditables[0].FechaHoraInicio.ToLocalTime());
+                Assert.Equal(new DateTime(2031, 8, 15, 18, 0, 0).ToString("dd/MM/yyyy HH:mm"), vm.PartidosEditables[1].FechaTexto);
+                Assert.Same(vm.PartidosEditables[1], vm.SelectedPartido);
+                Assert.Equal("Club", vm.PartidosEditables[0].NombreLocal);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", anterior);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
     }
 
