@@ -184,6 +184,8 @@ namespace ClubManager
                 return;
             }
 
+            // Nothing on the login window answers while the main window is being opened.
+            login.IsEnabled = false;
             AbrirConexion();
             // The sections subscribe to App.SignalR when they are created, so it connects first.
             if (SignalR == null)
