@@ -80,6 +80,8 @@ namespace ClubManager.ViewModels
                 var importada = _configuracionService.ImportConfiguracion(dialogo.FileName);
                 importada.Id = Configuracion.Id;
                 importada.FechaCreacion = Configuracion.FechaCreacion;
+                importada.TemporadaId = Configuracion.TemporadaId;
+                importada.OpcionesImpresion.ImpresorasDisponibles = Configuracion.OpcionesImpresion.ImpresorasDisponibles;
                 Configuracion = importada;
             }
             catch (Exception ex)
