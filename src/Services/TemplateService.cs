@@ -108,6 +108,10 @@ public class TemplateService : ITemplateService
                 reverso = elementosReverso
             });
             
+            var categoriaPlantillaId = plantilla.CategoriaPlantillaId > 0 
+                ? plantilla.CategoriaPlantillaId 
+                : ObtenerCategoriaPlantillaIdPorDefecto(context);
+            
             PlantillaTarjetaBD entidad;
             var esNueva = plantilla.Id == 0;
             
@@ -145,9 +149,7 @@ public class TemplateService : ITemplateService
             entidad.EsPredeterminada = plantilla.EsPredeterminada;
             // A category of 0 or less falls back to the default category, which may insert the
             // default categories through this same context.
-            entidad.CategoriaPlantillaId = plantilla.CategoriaPlantillaId > 0 
-                ? plantilla.CategoriaPlantillaId 
-                : ObtenerCategoriaPlantillaIdPorDefecto(context);
+            entidad.CategoriaPlantillaId = categoriaPlantillaId;
             entidad.JsonDiseno = jsonDiseno;
             
             // Limpiar imágenes anteriores si es actualización
@@ -444,6 +446,12 @@ public class TemplateService : ITemplateService
         {
             using var context = new ClubDbContext();
             
+            // Looked up before the new row is tracked, because the default categories may be
+            // saved through this same context.
+            var categoriaPorDefecto = plantilla.CategoriaPlantillaId > 0
+                ? 0
+                : ObtenerCategoriaPlantillaIdPorDefecto(context);
+            
             PlantillaEntradaBD entidad;
             var esNueva = plantilla.Id == 0;
             
@@ -480,7 +488,7 @@ public class TemplateService : ITemplateService
             // default.
             entidad.CategoriaPlantillaId = plantilla.CategoriaPlantillaId > 0 
                 ? plantilla.CategoriaPlantillaId 
-                : (!esNueva && entidad.CategoriaPlantillaId > 0 ? entidad.CategoriaPlantillaId : ObtenerCategoriaPlantillaIdPorDefecto(context));
+                : (!esNueva && entidad.CategoriaPlantillaId > 0 ? entidad.CategoriaPlantillaId : categoriaPorDefecto);
             
             // Limpiar imágenes anteriores si es actualización
             if (!esNueva && entidad.Imagenes.Any())
