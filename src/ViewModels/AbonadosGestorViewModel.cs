@@ -185,8 +185,11 @@ namespace ClubManager.ViewModels
             {
                 // Operation was cancelled, do nothing
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Diagnostics.Debug.WriteLine($"Error al refrescar abonados: {ex}");
+                System.Windows.MessageBox.Show($"Error al refrescar los abonados: {ex.Message}", "Error",
+                    System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
             }
             finally
             {
