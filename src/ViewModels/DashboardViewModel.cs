@@ -153,6 +153,7 @@ namespace ClubManager.ViewModels
             ModoEdicion = false;
             CargarLayoutUsuario();
             ActualizarValoresWidgets();
+            RecalcularFilas();
         }
 
         public void ActualizarValoresWidgets()
@@ -378,8 +379,8 @@ namespace ClubManager.ViewModels
                 }
             // With no free area, this returns the bottom-right slot even though it is occupied, so
             // tiles can end up overlapping. If a span is larger than the grid, the result is
-            // negative.
-            return (maxCols - cs, maxFilas - rs);
+            // held at column or row 0.
+            return (Math.Max(0, maxCols - cs), Math.Max(0, maxFilas - rs));
         }
 
         public record RedimensionArgs
