@@ -160,11 +160,16 @@ namespace ClubManager.ViewModels
             }
 
             // Comma becomes dot and parsing uses the invariant culture, so "12,50" and "12.50"
-            // both give 12.50. Text that still fails to parse is saved as 0 with no warning.
-            if (!decimal.TryParse(PrecioTexto.Replace(',', '.'),
+            // both give 12.50. Blank text is saved as 0; other text that fails to parse is rejected.
+            decimal precio = 0;
+            if (!string.IsNullOrWhiteSpace(PrecioTexto) && !decimal.TryParse(PrecioTexto.Replace(',', '.'),
                 System.Globalization.NumberStyles.Any,
-                System.Globalization.CultureInfo.InvariantCulture, out decimal precio))
-                precio = 0;
+                System.Globalization.CultureInfo.InvariantCulture, out precio))
+            {
+                System.Windows.MessageBox.Show("El precio no es válido.", "Validación",
+                    MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
 
             // Parsed with the current culture. Anything unparseable, including blank, is saved as
             // 0.

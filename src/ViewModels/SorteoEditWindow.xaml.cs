@@ -306,9 +306,15 @@ namespace ClubManager.ViewModels
                 return;
             }
 
-            // This uses the same comma-to-dot invariant parse as the prize value. Unparseable text
-            // gives a price of 0, while a negative price is kept as typed.
-            var precio = decimal.TryParse(PrecioTexto.Replace(",", "."), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var p) ? p : 0m;
+            // This uses the same comma-to-dot invariant parse as the prize value. Blank text gives
+            // a price of 0 and other unparseable text is rejected, while a negative price is kept
+            // as typed.
+            var precio = 0m;
+            if (!string.IsNullOrWhiteSpace(PrecioTexto) && !decimal.TryParse(PrecioTexto.Replace(",", "."), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out precio))
+            {
+                MessageBox.Show("El precio no es válido.", "Validación", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             // An unparseable limit gives 0. ParticipantesTexto treats 0 or less as no limit and
             // shows only the count.
             var maxPart = int.TryParse(MaxParticipantesTexto, out var mp) ? mp : 0;
