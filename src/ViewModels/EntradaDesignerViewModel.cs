@@ -1636,14 +1636,15 @@ namespace ClubManager.ViewModels
         /// <summary>
         /// Same pattern as RestaurarEstado. The deserialized elements enter the collection while it
         /// is unobserved, and the explicit FullRedraw after the batch creates their visuals.
-        /// Corrupt or empty JSON leaves an empty design rather than throwing.
+        /// Empty JSON leaves an empty design. JSON that cannot be read leaves the current design
+        /// and template in place and reports the error.
         /// </summary>
         public void CargarPlantilla(PlantillaEntrada plantilla)
         {
             BeginBatchUpdate();
             ElementosActuales.CollectionChanged -= ElementosActuales_CollectionChanged;
-            ElementosActuales.Clear();
 
+            List<ElementoTarjeta>? lista = null;
             if (!string.IsNullOrEmpty(plantilla.JsonDiseno))
             {
                 try
@@ -1652,12 +1653,22 @@ namespace ClubManager.ViewModels
                     // subclasses come back depends on the polymorphism setup of that type; any
                     // element that stays a plain ElementoTarjeta renders through
                     // CrearElementoError.
-                    var lista = JsonSerializer.Deserialize<List<ElementoTarjeta>>(plantilla.JsonDiseno);
-                    if (lista != null)
-                        foreach (var e in lista) ElementosActuales.Add(e);
+                    lista = JsonSerializer.Deserialize<List<ElementoTarjeta>>(plantilla.JsonDiseno);
                 }
-                catch { /* JSON corrupto o vacío */ }
+                catch (Exception ex)
+                {
+                    ElementosActuales.CollectionChanged += ElementosActuales_CollectionChanged;
+                    EndBatchUpdate();
+                    EstadoActual = $"Error cargando: {plantilla.Nombre}";
+                    MessageBox.Show($"No se pudo leer el diseño de la plantilla: {ex.Message}",
+                        "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
             }
+
+            ElementosActuales.Clear();
+            if (lista != null)
+                foreach (var e in lista) ElementosActuales.Add(e);
 
             ElementosActuales.CollectionChanged += ElementosActuales_CollectionChanged;
             // PlantillaActual is set inside the batch and before the redraw. FullRedraw reads
