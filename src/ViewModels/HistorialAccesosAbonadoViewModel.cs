@@ -203,14 +203,14 @@ public class HistorialAccesosAbonadoViewModel : BaseViewModel
         TotalPartidosTemporada = ctx.Partidos
             .Count(p => p.TemporadaId == _temporadaId && p.Estado == EstadoPartido.Finalizado);
         
-        // This counts every distinct match with an entry, finished or not, while the denominator
-        // counts only finished matches. Example: 9 attended matches against 10 finished gives
-        // 90.0%. An entry to an unfinished match can push the rate above 100%.
+        // This counts every distinct match with an entry, finished or not. The rate below counts
+        // only finished attended matches, like the denominator. Example: 9 attended matches
+        // against 10 finished gives 90.0%.
         TotalPartidosAsistidos = accesosAgrupados.Count;
 
         // With no finished matches in the season the rate is 0 instead of a division by zero.
         PorcentajeAsistencia = TotalPartidosTemporada > 0 
-            ? (double)TotalPartidosAsistidos / TotalPartidosTemporada * 100 
+            ? (double)accesosAgrupados.Count(i => i.Estado == EstadoPartido.Finalizado) / TotalPartidosTemporada * 100 
             : 0;
 
         // Estadísticas locales/visitantes
