@@ -145,6 +145,7 @@ namespace ClubManager.Tests
             Assert.Equal("Fondo norte", values["Nombre"]);
             Assert.Equal("Disponible", values["Patrocinador"]);
             Assert.Equal("Sí", values["Pagado"]);
+            Assert.Equal(3600m.ToString("C"), values["PrecioAnual"]);
         }
 
         [Fact]
