@@ -44,7 +44,7 @@ namespace ClubManager.Services
             var filas = await LeerFilasAsync(mapping.FilePath);
             var proveedor = new UniqueBarcodeProvider();
             int numeroSocio = await _context.Abonados.Where(a => a.TemporadaId == temporada.Id)
-                .MaxAsync(a => (int?)a.NumeroSocio) ?? 0;
+                .MaxAsync(a => a.NumeroSocio) ?? 0;
 
             for (int i = 1; i < filas.Count; i++)
             {

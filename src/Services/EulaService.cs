@@ -110,8 +110,7 @@ namespace ClubManager.Services
             var raw = File.ReadAllBytes(path);
             if (HasUtf8Bom(raw))
             {
-                var txt = Encoding.UTF8.GetString(raw);
-                return txt;
+                return Encoding.UTF8.GetString(raw);
             }
             if (IsValidUtf8(raw))
             {

@@ -1428,7 +1428,7 @@ namespace ClubManager.ViewModels
             // ── Número de socio más alto ya usado en la temporada nueva ──
             var maxNumero = await context.Abonados
                 .Where(a => a.TemporadaId == nuevaTemporadaId)
-                .Select(a => (int?)a.NumeroSocio)
+                .Select(a => a.NumeroSocio)
                 .MaxAsync();
             int numeroSocioActual = maxNumero ?? 0;
 

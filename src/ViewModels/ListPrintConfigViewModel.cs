@@ -1355,7 +1355,7 @@ namespace ClubManager.ViewModels
                     "Nombre"        => o => ((TipoAbonoExtendido)o).Nombre,
                     "Descripcion"   => o => ((TipoAbonoExtendido)o).Descripcion ?? "-",
                     "Precio"        => o => ((TipoAbonoExtendido)o).PrecioFormateado,
-                    "TotalAbonados" => o => (object)((TipoAbonoExtendido)o).TotalAbonados,
+                    "TotalAbonados" => o => ((TipoAbonoExtendido)o).TotalAbonados,
                     "Ingresos"      => o => ((TipoAbonoExtendido)o).IngresosFormateados,
                     "FechaCreacion" => o => ((TipoAbonoExtendido)o).FechaCreacion.ToString("dd/MM/yyyy"),
                     _               => o => "-"
@@ -1399,7 +1399,7 @@ namespace ClubManager.ViewModels
                     "NombreCompleto" => o => ((AlumnoEscuelaSelectableViewModel)o).Alumno.NombreCompleto,
                     "DNI"            => o => ((AlumnoEscuelaSelectableViewModel)o).Alumno.DNI ?? "-",
                     "Categoria"      => o => ((AlumnoEscuelaSelectableViewModel)o).Alumno.Categoria,
-                    "Edad"           => o => (object)((AlumnoEscuelaSelectableViewModel)o).Alumno.Edad,
+                    "Edad"           => o => ((AlumnoEscuelaSelectableViewModel)o).Alumno.Edad,
                     "Tutor"          => o => ((AlumnoEscuelaSelectableViewModel)o).Alumno.NombreTutor ?? "-",
                     "Telefono"       => o => ((AlumnoEscuelaSelectableViewModel)o).Alumno.TelefonoTutor ?? "-",
                     "EmailTutor"     => o => ((AlumnoEscuelaSelectableViewModel)o).Alumno.EmailTutor ?? "-",

@@ -520,7 +520,7 @@ namespace ClubManager.ViewModels
                 // Generar número de socio
                 var ultimoNumero = await ctx.Abonados
                     .Where(a => a.TemporadaId == _temporada.Id)
-                    .MaxAsync(a => (int?)a.NumeroSocio) ?? 0;
+                    .MaxAsync(a => a.NumeroSocio) ?? 0;
                 var nuevoNumero = ultimoNumero + 1;
 
                 // Generar código de barras

@@ -49,7 +49,7 @@ namespace ClubManager.Views
             {
                 using var ctx = new ClubDbContext();
                 _abonado.NumeroSocio = (await ctx.Abonados.Where(a => a.TemporadaId == _temporada.Id)
-                    .MaxAsync(a => (int?)a.NumeroSocio) ?? 0) + 1;
+                    .MaxAsync(a => a.NumeroSocio) ?? 0) + 1;
                 _abonado.CodigoBarras = await new UniqueBarcodeProvider().GenerateUniqueWithYearAsync(ctx, _temporada.FechaInicio.Year);
                 _abonado.FechaNacimiento = DateTime.SpecifyKind(_abonado.FechaNacimiento, DateTimeKind.Utc);
                 _abonado.TemporadaId = _temporada.Id;
