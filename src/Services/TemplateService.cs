@@ -341,12 +341,13 @@ public class TemplateService : ITemplateService
         try
         {
             var json = System.Text.Encoding.UTF8.GetString(data);
-            // The imported Id comes from the JSON. A nonzero Id that matches an existing row
-            // overwrites that template, and an Id with no match is inserted under a new key.
+            // The Id in the JSON is dropped, so an import is always stored as a new template and
+            // never overwrites the one it was exported from.
             var plantilla = System.Text.Json.JsonSerializer.Deserialize<PlantillaTarjeta>(json);
             
             if (plantilla != null)
             {
+                plantilla.Id = 0;
                 plantilla.EsPredeterminada = false; // Las importadas nunca son predeterminadas
                 // The dates set here do not reach the row: the save sets FechaCreacion only for
                 // new rows and always sets FechaModificacion itself.

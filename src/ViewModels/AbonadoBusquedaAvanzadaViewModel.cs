@@ -244,8 +244,8 @@ namespace ClubManager.ViewModels
                 Filtrados.Add(resultado);
             }
 
-            // The count and the Aceptar state must be refreshed after every rebuild, because the
-            // count depends on which rows are currently shown.
+            // The summary must be refreshed after every rebuild, because it shows how many rows
+            // are currently shown; the count covers hidden selected rows too.
             UpdateSelectionSummary();
             (InvertirSeleccionCommand as RelayCommand)?.RaiseCanExecuteChanged();
         }

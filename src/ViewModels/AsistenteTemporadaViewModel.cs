@@ -25,6 +25,7 @@ namespace ClubManager.ViewModels
         private readonly Temporada _temporadaOrigen;
         private readonly IUniqueBarcodeProvider _barcodeProvider;
         private int _pasoActual;
+        private int _pasoMaximo;
         private bool _isProcessing;
         private int _progressValue;
 
@@ -568,7 +569,10 @@ namespace ClubManager.ViewModels
 
             PasoActual++;
 
-            // Cargar datos del siguiente paso si es necesario
+            // Cargar datos del siguiente paso si es necesario: only the first time it is reached,
+            // so going back and forward keeps what was added or edited on it.
+            if (PasoActual <= _pasoMaximo) return;
+            _pasoMaximo = PasoActual;
             switch (PasoActual)
             {
                 case 2: await CargarTiposAbonoAsync(); break;
@@ -1431,22 +1435,26 @@ namespace ClubManager.ViewModels
                 .Select(a => a.NumeroSocio)
                 .MaxAsync();
             int numeroSocioActual = maxNumero ?? 0;
+            // Numbers given in this copy, saved or not yet, so that none is given twice.
+            var numerosEnMemoria = new HashSet<int>();
 
             foreach (var abonado in abonados)
             {
                 // ── Barrera 1: número de socio duplicado o vacío → siguiente libre ──
-                bool numeroExiste = await context.Abonados
+                bool numeroExiste = (abonado.NumeroSocio is int numero && numerosEnMemoria.Contains(numero)) ||
+                    await context.Abonados
                     .AnyAsync(a =>
                         a.NumeroSocio == abonado.NumeroSocio &&
                         a.TemporadaId == nuevaTemporadaId);
 
                 // A source number is kept only when it is present and not yet taken in the new
-                // season; otherwise the next number after the highest one seen is used. Example:
-                // the new season already holds up to 40 and two rows collide, so they get 41 and
-                // 42.
+                // season; otherwise the next free number after the highest one seen is used.
+                // Example: the new season already holds up to 40 and two rows collide, so they get
+                // 41 and 42.
                 int numeroSocioFinal = !numeroExiste && abonado.NumeroSocio.HasValue
                     ? abonado.NumeroSocio.Value
                     : ++numeroSocioActual;
+                while (numerosEnMemoria.Contains(numeroSocioFinal)) numeroSocioFinal = ++numeroSocioActual;
 
                 // ── Barrera 2: DNI duplicado → omitir ──
                 bool dniNuevoExiste = !string.IsNullOrWhiteSpace(abonado.DNI) &&
@@ -1503,6 +1511,7 @@ namespace ClubManager.ViewModels
                 };
 
                 context.Abonados.Add(nuevoAbonado);
+                numerosEnMemoria.Add(numeroSocioFinal);
                 procesados++;
                 ProgressText = $"👥 {procesados}/{total} — #{numeroSocioFinal} {abonado.Nombre} {abonado.Apellidos}";
                 ProgressValue = 30 + (int)((double)procesados / total * 35);

@@ -24,6 +24,7 @@ namespace ClubManager.ViewModels
         private EncuestaExtendida _selectedEncuesta;
         private string _searchText = "";
         private int? _filtroEstado;
+        private EventHandler<NotificacionEventArgs>? _alNotificar;
 
         public ObservableCollection<EncuestaExtendida> EncuestasFiltradas
         {
@@ -85,10 +86,9 @@ namespace ClubManager.ViewModels
 
             if (App.SignalR != null)
             {
-                // The handler is attached for the lifetime of the SignalR client and is never
-                // detached. It reloads on every new-response notification, for any survey or
-                // season.
-                App.SignalR.NotificacionRecibida += (_, args) =>
+                // The handler is detached when the section closes (Dispose). It reloads on every
+                // new-response notification, for any survey or season.
+                _alNotificar = (_, args) =>
                 {
                     if (args.Tipo == NotificacionTipo.NuevaRespuestaEncuesta)
                     {
@@ -98,6 +98,7 @@ namespace ClubManager.ViewModels
                         System.Windows.Application.Current.Dispatcher.BeginInvoke(async () => await LoadDataAsync());
                     }
                 };
+                App.SignalR.NotificacionRecibida += _alNotificar;
             }
 
             InitializeCommands();
@@ -422,6 +423,12 @@ namespace ClubManager.ViewModels
                 System.Windows.MessageBox.Show($"Error: {ex.Message}", "Error",
                     System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && App.SignalR != null) App.SignalR.NotificacionRecibida -= _alNotificar;
+            base.Dispose(disposing);
         }
     }
 }

@@ -16,6 +16,7 @@ namespace ClubManager.ViewModels
         private readonly Temporada _temporada;
         private readonly IUniqueBarcodeProvider _barcodeProvider;
         private readonly System.Windows.Threading.DispatcherTimer _autoRefreshTimer;
+        private EventHandler<NotificacionEventArgs>? _alNotificar;
 
         // ── State ─────────────────────────────────────────────────────────────
         private ObservableCollection<SolicitudSelectableViewModel> _solicitudes = new();
@@ -113,12 +114,13 @@ namespace ClubManager.ViewModels
             {
                 // Only NuevaSolicitud notifications trigger a reload. It is marshalled to the
                 // UI dispatcher because SignalR raises the event on another thread. The handler is
-                // never unsubscribed, so the service keeps this view model referenced.
-                App.SignalR.NotificacionRecibida += (_, args) =>
+                // detached on Dispose, when the section closes.
+                _alNotificar = (_, args) =>
                 {
                     if (args.Tipo == NotificacionTipo.NuevaSolicitud)
                         System.Windows.Application.Current.Dispatcher.BeginInvoke(() => _ = LoadDataAsync());
                 };
+                App.SignalR.NotificacionRecibida += _alNotificar;
             }
 
             InitializeCommands();
@@ -844,6 +846,7 @@ namespace ClubManager.ViewModels
         protected override void Dispose(bool disposing)
         {
             if (disposing) _autoRefreshTimer.Stop();
+            if (disposing && App.SignalR != null) App.SignalR.NotificacionRecibida -= _alNotificar;
             base.Dispose(disposing);
         }
     }

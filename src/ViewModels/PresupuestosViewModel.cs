@@ -448,7 +448,8 @@ public class PresupuestosViewModel : BaseViewModel
         // Compared against season dates in UTC.
         var hoy = DateTime.UtcNow;
         var totalDias = (fin - inicio).TotalDays;
-        var diasTranscurridos = (hoy - inicio).TotalDays;
+        // Days gone stop at the season's length, so after its end the real balance is shown.
+        var diasTranscurridos = Math.Min((hoy - inicio).TotalDays, totalDias);
 
         // Before the season starts, or with a zero or negative season length, nothing can be
         // extrapolated, so the budgeted balance is shown.
@@ -460,7 +461,7 @@ public class PresupuestosViewModel : BaseViewModel
 
         // Real figures are scaled linearly to the full season. For a 300-day season with 100 days
         // gone, the factor is 3. Then 10,000 income and 8,000 expenses project to 30,000 − 24,000
-        // = 6,000. After the season ends the factor drops below 1.
+        // = 6,000. After the season ends the factor is 1.
         var factorExtrapolacion = totalDias / diasTranscurridos;
         var ingresoProyectado = TotalIngresosReal * (decimal)factorExtrapolacion;
         var gastoProyectado = TotalGastosReal * (decimal)factorExtrapolacion;
@@ -660,11 +661,13 @@ public class PresupuestosViewModel : BaseViewModel
             // ';' column separator.
             var culture = System.Globalization.CultureInfo.InvariantCulture;
             var sb = new StringBuilder();
+            // Typed texts are quoted, so a ';', a quote or a line break stays inside its field.
+            static string Campo(string? texto) => $"\"{texto?.Replace("\"", "\"\"")}\"";
             sb.AppendLine("Tipo;Categoría;Concepto;Presupuestado;Real;Desviación;%Ejecución;Prioridad;Observaciones");
             foreach (var l in _todasLasLineas)
                 sb.AppendLine(string.Format(culture, "{0};{1};{2};{3:F2};{4:F2};{5:F2};{6:F1};{7};{8}",
-                    l.Categoria?.TipoTexto, l.Categoria?.Nombre, l.Concepto, l.ImportePresupuestado, l.ImporteReal,
-                    l.Desviacion, l.PorcentajeEjecucion, l.PrioridadTexto, l.Observaciones));
+                    l.Categoria?.TipoTexto, Campo(l.Categoria?.Nombre), Campo(l.Concepto), l.ImportePresupuestado, l.ImporteReal,
+                    l.Desviacion, l.PorcentajeEjecucion, l.PrioridadTexto, Campo(l.Observaciones)));
             // A blank line separates the detail rows from the totals. The totals rows leave the
             // first two columns empty so figures line up under Presupuestado and Real.
             sb.AppendLine();

@@ -100,11 +100,18 @@ namespace ClubManager.Tests
                 .SetValue(vm, new Temporada { FechaInicio = DateTime.UtcNow.AddDays(-100), FechaFin = DateTime.UtcNow.AddDays(200) });
             vm.TotalIngresosReal = 1000m;
             vm.TotalGastosReal = 400m;
+            var calcular = typeof(PresupuestosViewModel).GetMethod("CalcularProyeccion", BindingFlags.Instance | BindingFlags.NonPublic)!;
 
-            typeof(PresupuestosViewModel).GetMethod("CalcularProyeccion", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(vm, null);
+            calcular.Invoke(vm, null);
 
             // A third of the season has gone: the real balance of 600 projects to 1800.
             Assert.InRange(vm.ProyeccionBalanceFin, 1799.99m, 1800m);
+
+            // Once the season is over, the projection is the real balance.
+            typeof(PresupuestosViewModel).GetField("_temporada", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .SetValue(vm, new Temporada { FechaInicio = DateTime.UtcNow.AddDays(-400), FechaFin = DateTime.UtcNow.AddDays(-100) });
+            calcular.Invoke(vm, null);
+            Assert.Equal(600m, vm.ProyeccionBalanceFin);
         }
     }
 

@@ -112,6 +112,23 @@ namespace ClubManager.Tests
             vm.SiguienteCommand.Execute(null);
             Assert.Equal(1, vm.PasoActual);
         }
+
+        [Fact]
+        public async Task Campaigns_AddedOnTheirStep_StayWhenGoingBackAndForward()
+        {
+            var vm = Asistente();
+            Task Siguiente() => (Task)typeof(AsistenteTemporadaViewModel)
+                .GetMethod("SiguientePasoAsync", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(vm, null)!;
+            for (var paso = 0; paso < 3; paso++) await Siguiente();
+            vm.AgregarCampanaCommand.Execute(null);
+            vm.CampanasEditables[0].Nombre = "Camiseta";
+
+            vm.AnteriorCommand.Execute(null);
+            await Siguiente();
+
+            Assert.Equal(3, vm.PasoActual);
+            Assert.Equal("Camiseta", Assert.Single(vm.CampanasEditables).Nombre);
+        }
     }
 
     /// <summary>TZ is changed for the whole process, so no other test runs meanwhile.</summary>
@@ -256,6 +273,25 @@ namespace ClubManager.Tests
             Assert.Equal(new int?[] { 3, 4 }, copias.Select(a => a.NumeroSocio));
             Assert.Null(copias[0].GestorId);
             Assert.Null(copias[0].TipoAbonoId);
+        }
+
+        [Fact]
+        public async Task Members_WithoutANumber_AndThoseKeepingOne_GetDistinctNumbers()
+        {
+            using var ctx = _db.CreateContext();
+            var origen = NuevaTemporada(ctx, 2046);
+            var nueva = NuevaTemporada(ctx, 2047);
+            ctx.Abonados.Add(Socio(origen.Id, "Sin número", null));
+            ctx.SaveChanges();
+            ctx.Abonados.Add(Socio(origen.Id, "Uno", null, 1));
+            ctx.SaveChanges();
+
+            var vm = new AsistenteTemporadaViewModel(origen);
+            await Ejecutar(vm, "CopiarAbonadosTemporada", ctx, nueva.Id, new Dictionary<int, int>(), new Dictionary<int, int>(), new Dictionary<int, int>());
+            await ctx.SaveChangesAsync();
+
+            var numeros = ctx.Abonados.AsNoTracking().Where(a => a.TemporadaId == nueva.Id).Select(a => a.NumeroSocio).OrderBy(n => n);
+            Assert.Equal(new int?[] { 1, 2 }, numeros);
         }
 
         [Fact]
