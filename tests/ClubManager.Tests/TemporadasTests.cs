@@ -288,7 +288,6 @@ namespace ClubManager.Tests
 
             var vm = new AsistenteTemporadaViewModel(origen);
             await Ejecutar(vm, "CopiarAbonadosTemporada", ctx, nueva.Id, new Dictionary<int, int>(), new Dictionary<int, int>(), new Dictionary<int, int>());
-            await ctx.SaveChangesAsync();
 
             var numeros = ctx.Abonados.AsNoTracking().Where(a => a.TemporadaId == nueva.Id).Select(a => a.NumeroSocio).OrderBy(n => n);
             Assert.Equal(new int?[] { 1, 2 }, numeros);
